@@ -1,0 +1,19 @@
+using UnityEngine;
+public class CloudButton : MonoBehaviour
+{
+    public bool on;
+    private UISprite mySprite;
+	// Use this for initialization
+	void Start () {
+        mySprite = GetComponent<UISprite>();
+	}
+    private void OnPress(bool pressed){
+        if(pressed){
+            mySprite.color=Color.grey;
+        }
+        else{
+            MasterAudio.PlaySoundAndForget("Click");
+            transform.parent.GetComponent<SysSettingPanel>().chooseCloud(on);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+public class CreditsPanel : MonoBehaviour
+{
+    void OnEnable(){
+        DungeonCamera.goToWaypoint("credit");
+    }
+}
