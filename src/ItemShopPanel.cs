@@ -67,7 +67,7 @@ public class ItemShopPanel : MonoBehaviour
             {
                 TrophyClass.unlock(TrophyEnum.achievement_072);
             }
-            if (acount == 15)
+            if (bcount == 15)
             {
                 TrophyClass.unlock(TrophyEnum.achievement_073);
             }

@@ -16,7 +16,7 @@ public class MailPanel : MonoBehaviour
     public void setup(int mid){
         mailID=PlayerProfile.Mail[mid].mid;
         if(!PlayerProfile.Mail[mid].isRead){
-            PlayerProfile.updateMail(mailID,MailAction.SetRead,OnMailUpdated);
+            PlayerProfile.updateMail(mailID,MailAction.Open,OnMailUpdated);
         }
         collecting=false;
         StringBuilder sb=new StringBuilder();

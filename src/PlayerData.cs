@@ -51,6 +51,7 @@ public class PlayerData {
 		for(int i = 0; i < itemCount.Length; i++){
 			itemCount[i] = 0; // default
 		}
+		for(int i = 0; i < chosenItems.Length; i++) chosenItems[i] = ItemType.none;
 		totalPlayingTime = new LogTime(36, 0.01f);
 		totalPlayingTime.renameLooper("Total Playing Time");
 	}
@@ -118,7 +119,7 @@ public class PlayerData {
 			if(Application.internetReachability != NetworkReachability.NotReachable && ElbeTix.PlayerProfile.playerGoogleInfo != null){				
 				int count = 0;
 				for(int i = 0; i < TrophyClass.list.Length; i++){
-					if(SA_Singleton<GooglePlayManager>.instance.GetAchievement(TrophyClass.getName((TrophyEnum)i)).state == GP_AchievementState.STATE_UNLOCKED) count++;
+					if(SA_Singleton<GooglePlayManager>.instance.GetAchievement(TrophyClass.getName((TrophyEnum)i)).state == GPAchievementState.STATE_UNLOCKED) count++;
 				}
 				return count;
 			}else{

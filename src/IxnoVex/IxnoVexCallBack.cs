@@ -1,0 +1,3 @@
+namespace IxnoVex {
+	public delegate void IxnoVexCallBack(string error, string message);
+}

@@ -1,0 +1,5 @@
+public enum leaderboardType {
+	me,
+	friend,
+	top
+}
