@@ -46,16 +46,16 @@ static class MenuScene {
 		menu.mailAlert.SetActive(false);
 		Animated(hud, "Torch");
 		GameObject bar = O("Bar", root);
-		string[] names = {"Level", "Profile", "Shop", "Others", "Settings"};
+		string[] names = {"Level", "Profile", "Shop", "Others", "Settings"}, captions = {"Levels", "Profile", "Shop", "Others", "Settings"};
 		for(int i = 0; i < names.Length; i++)
-			Btn<MainMenuTabButton>(names[i], bar, "btn_tab", "tab" + names[i]).tab = (MenuTab)i;
+			Btn<MainMenuTabButton>(names[i], bar, "btn_tab", captions[i]).tab = (MenuTab)i;
 	}
 
 	// Level tab: main/side quest switch, then level list, stage list and begin panel (one shown at a time).
 	static GameObject LevelTab(GameObject tabs, Camera cam) {
 		GameObject tab = O("Level", tabs);
-		QuestSwitchButton main = Btn<QuestSwitchButton>("Main", tab, "btn_quest", "mainQuest");
-		QuestSwitchButton side = Btn<QuestSwitchButton>("Side", tab, "btn_quest", "sideQuest");
+		QuestSwitchButton main = Btn<QuestSwitchButton>("Main", tab, "btn_quest", "Main quest");
+		QuestSwitchButton side = Btn<QuestSwitchButton>("Side", tab, "btn_quest", "Side quests");
 		side.type = QuestType.sidequest;
 		DefaultPanelSelect panels = Add<DefaultPanelSelect>("Panels", tab);
 		MenuLevelPanel list = Add<MenuLevelPanel>("List", panels.gameObject);
@@ -74,7 +74,7 @@ static class MenuScene {
 		level.mySprite = Sp(level);
 		level.nameLabel = L("Name", level.gameObject);
 		level.completionLabel = L("Done", level.gameObject);
-		level.timeLeftLabel = Loc("TimeLeft", level.gameObject, "timeLeft");
+		level.timeLeftLabel = L("TimeLeft", level.gameObject, "Time left");
 		level.timerLabel = L("Timer", level.gameObject);
 		list.buttonTemplate = level.gameObject;
 		list.buttons = new LevelSelectButton[0];
@@ -98,10 +98,10 @@ static class MenuScene {
 		begin.levelLabel = L("Level", b);
 		begin.subLevelLabel = L("Stage", b);
 		begin.starSprites = Stars(b);
-		begin.passLabel = Stat(b, "Pass", "passMark");
-		begin.myScoreLabel = Stat(b, "MyScore", "myScore");
-		begin.hiScoreLabel = Stat(b, "Best", "bestScore");
-		begin.timeLimitLabel = Stat(b, "Time", "timeLimit");
+		begin.passLabel = Stat(b, "Pass", "Pass mark");
+		begin.myScoreLabel = Stat(b, "MyScore", "My score");
+		begin.hiScoreLabel = Stat(b, "Best", "Best score");
+		begin.timeLimitLabel = Stat(b, "Time", "Time limit");
 		begin.energyLabel = L("Energy", b);
 		GameObject items = O("Items", b);
 		begin.itemTime = Items<gameItemButton>(items, 0, 3);
@@ -117,8 +117,8 @@ static class MenuScene {
 		GameObject quick = O("QuickBuy", b);
 		quick.SetActive(false);
 		begin.button.QuickBuyEnergy = quick;
-		Loc("Text", quick, "quickBuyEnergy");
-		QuickBuyButton buy = Btn<QuickBuyButton>("Buy", quick, "btn_m1c", "buy");
+		L("Text", quick, "Refill energy for 3 gems?");
+		QuickBuyButton buy = Btn<QuickBuyButton>("Buy", quick, "btn_m1c", "Buy");
 		buy.item = ItemType.energyFull;
 		buy.parentPanel = quick;
 		Btn<CloseParentObject>("Close", quick, "btn_close");
@@ -129,20 +129,20 @@ static class MenuScene {
 	static GameObject ProfileTab(GameObject tabs) {
 		ProfileTab p = Add<ProfileTab>("Profile", tabs);
 		GameObject go = p.gameObject;
-		p.playTime = Stat(go, "PlayTime", "profilePlayTime");
-		p.hiScore = Stat(go, "HiScore", "profileHiScore");
-		p.hiCombo = Stat(go, "HiCombo", "profileHiCombo");
-		p.rank = Stat(go, "Rank", "profileRank");
+		p.playTime = Stat(go, "PlayTime", "profilePlayTime", true);
+		p.hiScore = Stat(go, "HiScore", "profileHiScore", true);
+		p.hiCombo = Stat(go, "HiCombo", "profileHiCombo", true);
+		p.rank = Stat(go, "Rank", "profileRank", true);
 		p.profilePic = Add<MeshRenderer>("Picture", go);
 		p.profilePic.sharedMaterial = new Material();
-		Btn<SocialButton>("Share", go, "btn_fb", "shareFB").myController = p;
-		SocialButton g = Btn<SocialButton>("GoogleShare", go, "btn_gp", "shareG");
+		Btn<SocialButton>("Share", go, "btn_fb", "Share").myController = p;
+		SocialButton g = Btn<SocialButton>("GoogleShare", go, "btn_gp", "Share");
 		g.myController = p;
 		g.type = SocialButton.FbSocialType.googleShare;
-		SocialButton invite = Btn<SocialButton>("Invite", go, "btn_fb", "invite");
+		SocialButton invite = Btn<SocialButton>("Invite", go, "btn_fb", "Invite friends");
 		invite.myController = p;
 		invite.type = SocialButton.FbSocialType.invite;
-		Btn<TrophyButton>("Trophies", go, "btn_trophy", "trophies");
+		Btn<TrophyButton>("Trophies", go, "btn_trophy", "Trophies");
 		return go;
 	}
 
@@ -152,8 +152,8 @@ static class MenuScene {
 		ItemShopPanel shop = Add<ItemShopPanel>("Items", tab);
 		BuyGemController gems = Add<BuyGemController>("Gems", tab);
 		gems.gameObject.SetActive(false);
-		ButtonRadioSwitchPanel a = Radio("ShowItems", tab, shop.gameObject, "itemShop");
-		ButtonRadioSwitchPanel b = Radio("ShowGems", tab, gems.gameObject, "gemShop");
+		ButtonRadioSwitchPanel a = Radio("ShowItems", tab, shop.gameObject, "Items");
+		ButtonRadioSwitchPanel b = Radio("ShowGems", tab, gems.gameObject, "Gems");
 		a.mySprite.spriteName = a.activeSprite;
 		a.siblings = new ButtonRadioSwitchPanel[] {b};
 		b.siblings = new ButtonRadioSwitchPanel[] {a};
@@ -164,7 +164,7 @@ static class MenuScene {
 		shop.itemDesLabel = L("Desc", s);
 		shop.currencySprite = global::Build.Sprite("Currency", s);
 		shop.priceLabel = L("Price", s);
-		shop.button = Btn<ItemBuyButton>("Buy", s, "btn_buy", "buy");
+		shop.button = Btn<ItemBuyButton>("Buy", s, "btn_buy", "Buy");
 		shop.button.mySprite = Sp(shop.button);
 
 		string[] packs = {"10", "60", "120", "300", "600", "850"};
@@ -177,7 +177,7 @@ static class MenuScene {
 			L("Count", gem.gameObject, counts[i] + " gems");
 			gem.priceLabel = L("Price", gem.gameObject, "- -");
 		}
-		Btn<OpenGemConvert>("Convert", gems.gameObject, "btn_m1c", "convertGem");
+		Btn<OpenGemConvert>("Convert", gems.gameObject, "btn_m1c", "Convert gems");
 		return tab;
 	}
 
@@ -194,7 +194,7 @@ static class MenuScene {
 		CreditsPanel credits = Add<CreditsPanel>("Credits", tab.gameObject);
 		tab.mailPanel = box.transform;
 		foreach(Component panel in new Component[] {box, lb, checkin, bugs, credits}) {
-			Btn<ButtonSwitchPanel>(panel.gameObject.name, home, "btn_other", "open" + panel.gameObject.name).targetPanel = panel.gameObject;
+			Btn<ButtonSwitchPanel>(panel.gameObject.name, home, "btn_other", panel.gameObject.name).targetPanel = panel.gameObject;
 			Back(panel.gameObject, home);
 		}
 		foreach(Component panel in new Component[] {box, mail, lb, checkin, bugs, credits})
@@ -218,24 +218,25 @@ static class MenuScene {
 		ButtonSound collect = Btn<ButtonSound>("Collect", mail.attachment, "btn_collect");
 		mail.collectButton = collect.GetComponent<UIButton>();
 		mail.collectLabel = L("Label", collect.gameObject);
-		Btn<ButtonSound>("Delete", m, "btn_delete", "delete");
+		Btn<ButtonSound>("Delete", m, "btn_delete", "Delete");
 
 		GameObject l = lb.gameObject;
 		lb.boardName = L("Title", l);
-		lb.myRank = Stat(l, "MyRank", "myRank");
-		lb.myScore = Stat(l, "MyScore", "myScore");
+		lb.myRank = Stat(l, "MyRank", "My rank");
+		lb.myScore = Stat(l, "MyScore", "My score");
 		lb.scrollView = Add<UIPanel>("Board", l);
 		lb.boardBody = L("Body", lb.scrollView.gameObject);
 		string[] boards = {"Me", "Friends", "Top"};
 		LeaderBoardBoardButton[] bb = new LeaderBoardBoardButton[3];
 		for(int i = 0; i < 3; i++) {
-			bb[i] = Btn<LeaderBoardBoardButton>(boards[i], l, "btn_board", "board" + boards[i]);
+			bb[i] = Btn<LeaderBoardBoardButton>(boards[i], l, "btn_board", boards[i]);
 			bb[i].type = (leaderboardType)i;
 		}
 		string[] keys = {"playerLvl", "coin", "trophy"};
 		LeaderBoardKeyButton[] kb = new LeaderBoardKeyButton[3];
 		for(int i = 0; i < 3; i++) {
-			kb[i] = Btn<LeaderBoardKeyButton>(keys[i] == "playerLvl" ? "Level" : char.ToUpper(keys[i][0]) + keys[i].Substring(1), l, "btn_board", keys[i]);
+			kb[i] = Btn<LeaderBoardKeyButton>(keys[i] == "playerLvl" ? "Level" : char.ToUpper(keys[i][0]) + keys[i].Substring(1), l, "btn_board");
+			Loc("Label", kb[i].gameObject, keys[i]);
 			kb[i].key = keys[i];
 		}
 		for(int i = 0; i < 3; i++) {
@@ -258,10 +259,10 @@ static class MenuScene {
 		input.myController = bugs;
 		input.textList = bugs.textList;
 		bugs.myInput = input;
-		Btn<ButtonSound>("Send", bugs.gameObject, "btn_send", "send");
+		Btn<ButtonSound>("Send", bugs.gameObject, "btn_send", "Send");
 
-		Loc("Text", credits.gameObject, "creditsText");
-		Btn<ButtonURL>("Link", credits.gameObject, "btn_url", "website").URL = "https://www.example.com/";
+		L("Text", credits.gameObject, "Made with Unity and NGUI. Thanks for playing!");
+		Btn<ButtonURL>("Link", credits.gameObject, "btn_url", "Website").URL = "https://www.example.com/";
 		Animated(credits.gameObject, "Flame");
 		return tab;
 	}
@@ -270,9 +271,9 @@ static class MenuScene {
 	static GameObject SettingsTab(GameObject tabs) {
 		SysSettingPanel s = Add<SysSettingPanel>("Settings", tabs);
 		GameObject go = s.gameObject;
-		Loc("SoundText", go, "sound");
+		L("SoundText", go, "Sound");
 		s.soundBar = Add<UISlider>("Sound", go);
-		Loc("MusicText", go, "music");
+		L("MusicText", go, "Music");
 		s.musicBar = Add<UISlider>("Music", go);
 		string[] langs = {"zh-tw", "jp", "en"}, names = {"Zh", "Jp", "En"}, captions = {"繁體中文", "日本語", "English"};
 		s.langButtons = new UISprite[3];
@@ -282,11 +283,11 @@ static class MenuScene {
 			L("Label", lang.gameObject, captions[i]);
 			s.langButtons[i] = Sp(lang);
 		}
-		CloudButton off = Btn<CloudButton>("CloudOff", go, "btn_cloud", "cloudOff");
-		CloudButton on = Btn<CloudButton>("CloudOn", go, "btn_cloud", "cloudOn");
+		CloudButton off = Btn<CloudButton>("CloudOff", go, "btn_cloud", "Cloud save off");
+		CloudButton on = Btn<CloudButton>("CloudOn", go, "btn_cloud", "Cloud save on");
 		on.on = true;
 		s.cloudButtons = new UISprite[] {Sp(off), Sp(on)};
-		Btn<ButtonSound>("Apply", go, "btn_apply", "apply");
+		Btn<ButtonSound>("Apply", go, "btn_apply", "Apply");
 		return go;
 	}
 
@@ -295,9 +296,11 @@ static class MenuScene {
 		GameObject pop = O("GemConvert", root);
 		pop.SetActive(false);
 		menu.gemConversion = pop;
-		Loc("Text", pop, "convertGem");
-		Btn<ConvertGemButton>("Coin", pop, "img_playinfo3", "toCoin").type = InGameCurrency.coin;
-		Btn<ConvertGemButton>("Credit", pop, "img_playinfo5", "toCredit").type = InGameCurrency.credit;
+		L("Text", pop, "One gem for 1000 coins or 5 credits");
+		Loc("Label", Btn<ConvertGemButton>("Coin", pop, "img_playinfo3").gameObject, "coin");
+		ConvertGemButton credit = Btn<ConvertGemButton>("Credit", pop, "img_playinfo5");
+		credit.type = InGameCurrency.credit;
+		Loc("Label", credit.gameObject, "credit");
 		Btn<CloseParentObject>("Close", pop, "btn_close");
 	}
 
@@ -320,19 +323,19 @@ static class MenuScene {
 		return l;
 	}
 
-	/// <summary>A caption row (localized, fading in) with its value label "Value" under it.</summary>
-	static UILabel Stat(GameObject parent, string name, string key) {
-		UILabel caption = Loc(name, parent, key);
+	/// <summary>A caption row (fading in; localized when text is a key) with its value label "Value" under it.</summary>
+	static UILabel Stat(GameObject parent, string name, string text, bool key = false) {
+		UILabel caption = key ? Loc(name, parent, text) : L(name, parent, text);
 		Fade(caption.gameObject);
 		return L("Value", caption.gameObject);
 	}
 
-	/// <summary>A button with its sprite on the same object and an optional localized caption "Label".</summary>
+	/// <summary>A button with its sprite on the same object and an optional caption "Label".</summary>
 	static T Btn<T>(string name, GameObject parent, string sprite, string caption = null) where T : Component {
 		T b = global::Build.Button<T>(name, parent);
 		b.gameObject.AddComponent<UISprite>().spriteName = sprite;
 		if(caption != null)
-			Loc("Label", b.gameObject, caption);
+			L("Label", b.gameObject, caption);
 		return b;
 	}
 

@@ -67,21 +67,21 @@ public static class Program {
 		string rest = w.Length > 1 ? w[1] : null;
 		switch(w[0]) {
 		case "press":
-			GameObject pressed = Find(rest);
+			GameObject pressed = Touch(rest);
 			pressed.SendMessage("OnPress", true);
 			Engine.Frame();
 			pressed.SendMessage("OnPress", false);
 			break;
 		case "drag":
-			Find(rest).SendMessage("OnDrag", Vector2.zero);
+			Touch(rest).SendMessage("OnDrag", Vector2.zero);
 			break;
 		case "call":
 			string[] c = rest.Split(' ', 3);
-			Call(Find(c[0]), c[1], c.Length > 2 ? c[2] : null);
+			Call(Touch(c[0]), c[1], c.Length > 2 ? c[2] : null);
 			break;
 		case "type":
 			string[] t = rest.Split(' ', 2);
-			Find(t[0]).GetComponent<UIInput>().value = t.Length > 1 ? t[1] : string.Empty;
+			Touch(t[0]).GetComponent<UIInput>().value = t.Length > 1 ? t[1] : string.Empty;
 			break;
 		case "key":
 			Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true));
@@ -147,6 +147,14 @@ public static class Program {
 				throw new Exception("no object " + path);
 		}
 		return found;
+	}
+
+	/// <summary>An object on the screen that a player can reach.</summary>
+	static GameObject Touch(string path) {
+		GameObject go = Find(path);
+		if(!go.activeInHierarchy)
+			throw new Exception(path + " is not on the screen");
+		return go;
 	}
 
 	static List<GameObject> Children(GameObject go) {

@@ -41,8 +41,8 @@ static class QuizScene {
 		game.highLightFlash = B.Sprite("Flash", game.questionHighlight.gameObject, "highlight-flash").gameObject;
 		game.highLightFlash.SetActive(false);
 
-		Scenes.Button<UIButton>("O", quiz, "O", -150);
-		Scenes.Button<UIButton>("X", quiz, "X", 150);
+		Scenes.Button("O", quiz, "O", -150);
+		Scenes.Button("X", quiz, "X", 150);
 		game.flash = B.Sprite("Hurry", quiz, "red-flash").gameObject;
 		game.flash.SetActive(false);
 		game.grey = B.Sprite("Grey", quiz, "grey").gameObject;

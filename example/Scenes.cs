@@ -20,10 +20,10 @@ static class Scenes {
 		GameObject root = Root("Splash");
 		root.AddComponent<AutoLoadScene>().scene = 1;
 		Build.Sprite("Background", root, "splash").gameObject.AddComponent<AspectRatioFixer>().type = AspectRatioFixer.fixerType.scaleThis;
-		UILabel title = Build.Label("Title", root, "Math Dungeon");
+		UILabel title = Build.Label("Title", root, "Math Quiz");
 		AlternativeTerms terms = title.gameObject.AddComponent<AlternativeTerms>();
-		terms.Chinese = "數學地城";
-		terms.English = "Math Dungeon";
+		terms.Chinese = "數學測驗";
+		terms.English = "Math Quiz";
 		Build.Label("Loading", root).gameObject.AddComponent<LoadingLabel>();
 		root.SetActive(true);
 	}
@@ -163,19 +163,22 @@ static class Scenes {
 		offline.SetActive(false);
 		init.offlineAlert = offline;
 		Build.Label("Message", offline, "No connection. Play offline, or retry?");
-		Button<UIButton>("Play", offline, "Play offline", -100);
+		Button("Play", offline, "Play offline", -100);
 		Button<LoadScene>("Retry", offline, "Retry", 100).SceneNumber = 1;
 		return login;
 	}
 
-	/// <summary>A button with its sprite and a caption label.</summary>
+	/// <summary>A touchable button with its sprite and a caption label.</summary>
+	public static GameObject Button(string name, GameObject parent, string caption, float x) {
+		GameObject go = Build.Add<UIButton>(name, parent).gameObject;
+		go.AddComponent<Collider>();
+		go.AddComponent<UISprite>().spriteName = "button";
+		go.transform.localPosition = new Vector3(x, -200, 0);
+		Build.Label("Label", go, caption);
+		return go;
+	}
+
 	public static T Button<T>(string name, GameObject parent, string caption, float x) where T : Component {
-		T button = typeof(T) == typeof(UIButton) ? Build.Add<UIButton>(name, parent) as T : Build.Button<T>(name, parent);
-		if(typeof(T) == typeof(UIButton))
-			button.gameObject.AddComponent<Collider>();
-		button.gameObject.AddComponent<UISprite>().spriteName = "button";
-		button.transform.localPosition = new Vector3(x, -200, 0);
-		Build.Label("Label", button.gameObject, caption);
-		return button;
+		return Button(name, parent, caption, x).AddComponent<T>();
 	}
 }

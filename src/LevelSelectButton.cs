@@ -19,7 +19,7 @@ public class LevelSelectButton : MonoBehaviour
         else if(Time.time-timer<=0.15f && ispressing){
             transform.parent.GetComponent<MenuLevelPanel>().selectLevel(levelName,mySprite.spriteName);
         }
-        ispressing=false;
+        if(!pressed)ispressing=false;
 	}
     void OnDrag(){
         ispressing=false;

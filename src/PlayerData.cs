@@ -507,7 +507,7 @@ public class PlayerData {
 	/// This function should be called when level result was confirmed!
 	/// </summary>
 	public static void cacheLvlResult(string key, JSONNode val){
-		// Throws if no save has been loaded, because saveJSON is still null then.
+		if(instance.saveJSON == null) instance.saveJSON = new JSONClass();
 		instance.saveJSON[key] = val;
 	}
 	

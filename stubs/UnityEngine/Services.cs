@@ -74,7 +74,9 @@ namespace UnityEngine {
 
 		public string text { get; private set; } = "";
 		public string error { get; private set; }
-		public bool isDone { get { return true; } }
+		readonly int frame = Time.frameCount;
+		// As in Unity, a request is never done in the frame that made it.
+		public bool isDone { get { return Time.frameCount > frame; } }
 		public Texture2D texture { get { Texture2D t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
 
 		public WWW(string url) : this(url, null) { }
