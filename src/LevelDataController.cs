@@ -121,6 +121,17 @@ public class LevelDataController{
 			}
 		}
 		
+		foreach(ExtraLevel el in PlayerProfile.ExtraLevel)
+		{
+			// Taken levels leave the name list with their time limit, before the timers are built.
+			int taken = extralvlListTmp.IndexOf(_instance.extralvlJSON[el.levelID]["levelName"]);
+			if(el.taken == 1 && taken >= 0)
+			{
+				extralvlListTmp.RemoveAt(taken);
+				extralvlTimeLimitTmp.RemoveAt(taken);
+			}
+		}
+
 		//reset timer
 		if(_instance.extralvlTimer != null)
 		{
@@ -147,16 +158,6 @@ public class LevelDataController{
 		//once the loader reads a taken extra, it will NOT be saved to the original.
 		//so when they are loaded into the game, we will already have an overriden data with those stage marked as taken.
 		
-		foreach(ExtraLevel el in PlayerProfile.ExtraLevel)
-		{
-			// Taken levels are removed from the name list only after the timers are built, so
-			// extralvlList can end up shorter than extralvlTimeLimit and its indices no longer
-			// match it.
-			if(el.taken == 1)
-			{
-				extralvlListTmp.Remove(_instance.extralvlJSON[el.levelID]["levelName"]);
-			}
-		}
 
 		_instance.extralvlList = extralvlListTmp.ToArray();
 

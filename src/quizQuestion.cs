@@ -280,7 +280,7 @@ public class quizQuestion : MonoBehaviour {
 			PowerMult(1);
 			break;
 		case questionType.PowerMultTen:
-			PowerMult(2, 10);
+			PowerMult(2, 10, false, 1, 3);
 			break;
 		case questionType.PowerDivOne:
 			PowerDiv(1);
@@ -322,7 +322,7 @@ public class quizQuestion : MonoBehaviour {
 			PowerMult(1, 2, true);
 			break;
 		case questionType.PowerMultTenNeg:
-			PowerMult(2, 10, true);
+			PowerMult(2, 10, true, 1, 3);
 			break;
 		case questionType.PowerDivOneNeg:
 			PowerDiv(1, 2, true);

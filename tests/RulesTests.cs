@@ -109,7 +109,7 @@ public class RulesTests : IDisposable {
 	/// <summary>
 	/// Exact evaluation of a question label: + - × ÷ * /, brackets, decimals, unary minus, a and b,
 	/// "3a" (a coefficient binds to its variable), "x [sup]n[/sup]" (the power binds to the number,
-	/// variable or bracket before it, and a leading minus applies after it, as in -3² = -9).
+	/// variable, bracket or negative number before it: the game writes -3² for (-3)²).
 	/// </summary>
 	class Equation {
 		readonly string s;
@@ -138,14 +138,10 @@ public class RulesTests : IDisposable {
 			return op == '=' ? c == 0 : op == '<' ? c < 0 : c > 0;
 		}
 
-		/// <summary>Points at the findings a wrong answer here may come from.</summary>
+		/// <summary>Points at int overflow, which a wrong answer here may come from.</summary>
 		public string Hint() {
-			if (Regex.IsMatch(s, @"(^|[^\d)\]])-\d+ \[sup\]\d*[02468]\[/sup\]"))
-				return " — a negative base is shown without brackets under an even power (see /work/notes/rules-findings.md)";
 			Big max = int.MaxValue;
-			if (Big.Abs(left.N) > max || Big.Abs(right.N) > max)
-				return " — the true value is beyond int range, so the game's int arithmetic overflowed (see /work/notes/rules-findings.md)";
-			return string.Empty;
+			return Big.Abs(left.N) > max || Big.Abs(right.N) > max ? " — the true value is beyond int range" : string.Empty;
 		}
 
 		void Skip() {
@@ -179,7 +175,13 @@ public class RulesTests : IDisposable {
 		}
 
 		Frac Factor() {
-			return Eat("-") ? new Frac(0, 1) - Factor() : Primary();
+			Skip();
+			return !Signed() && Eat("-") ? new Frac(0, 1) - Factor() : Primary();
+		}
+
+		/// <summary>A negative number as the game writes it, "-3": a power after it takes the whole number.</summary>
+		bool Signed() {
+			return p + 1 < s.Length && s[p] == '-' && char.IsDigit(s[p + 1]);
 		}
 
 		Frac Primary() {
@@ -190,12 +192,14 @@ public class RulesTests : IDisposable {
 					throw new FormatException("no ) in \"" + s + "\"");
 				return Power(v);
 			}
-			if (p < s.Length && char.IsDigit(s[p])) {
+			if (Signed() || (p < s.Length && char.IsDigit(s[p]))) {
 				int start = p;
+				bool negative = s[p] == '-';
+				if (negative) start = ++p;
 				while (p < s.Length && (char.IsDigit(s[p]) || s[p] == '.')) p++;
 				string[] parts = s.Substring(start, p - start).Split('.');
 				Big scale = Big.Pow(10, parts.Length > 1 ? parts[1].Length : 0);
-				Frac n = new Frac(Big.Parse(parts[0]) * scale + (parts.Length > 1 ? Big.Parse(parts[1]) : 0), scale);
+				Frac n = new Frac((negative ? -1 : 1) * (Big.Parse(parts[0]) * scale + (parts.Length > 1 ? Big.Parse(parts[1]) : 0)), scale);
 				return p < s.Length && char.IsLetter(s[p]) ? n * Power(Variable()) : Power(n);
 			}
 			return Power(Variable());
@@ -409,7 +413,7 @@ public class RulesTests : IDisposable {
 		for (int i = 0; i < names.Length; i++)
 			Assert.True(limits[i] == shown[i], "extralvlTimeLimit/extralvlTimer must line up with extralvlList, as MenuLevelPanel "
 				+ "indexes all three by button position: button " + i + " (" + names[i] + ") gets limit " + limits[i]
-				+ " instead of " + shown[i] + " once a taken level left the list (see /work/notes/rules-findings.md)");
+				+ " instead of " + shown[i] + " once a taken level left the list");
 	}
 
 	static string Level(string name, string sub) {
