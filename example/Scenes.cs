@@ -141,6 +141,7 @@ static class Scenes {
 		start.registerPanel = register;
 		start.loadingPanel = loading;
 		init.normalLogin = start.gameObject;
+		start.transform.Find("Label").gameObject.AddComponent<TextLocalization.LocalizedLabel>().Text = "startGame";
 		FbButton fb = Button<FbButton>("Facebook", main, "Facebook", 0);
 		fb.parentPanel = main;
 		fb.loadingPanel = loading;

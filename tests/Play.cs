@@ -38,5 +38,5 @@ static class Play {
 	}
 
 	/// <summary>The commands that register a new player with the name and bring up the menu.</summary>
-	public const string Register = "wait 5; type Screens/Login/Register/Name/Input Alice; press Screens/Login/Register/Go; wait 5";
+	public const string Register = "wait 5; press Screens/Login/Main/Start; type Screens/Login/Register/Name Alice; press Screens/Login/Register/OK; wait 8";
 }

@@ -46,6 +46,7 @@ namespace WaypointSystem {
 			float step = speed * Time.deltaTime;
 			if (dist <= step) {
 				transform.localPosition = to;
+				Debug.Log("Waypoint: " + gameObject.name + " at " + target.gameObject.name);
 				target = null;
 			} else {
 				float k = step / dist;

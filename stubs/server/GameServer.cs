@@ -248,9 +248,11 @@ namespace StubServer {
 				return Ok();
 			case "cloudSave":
 				if (F(f, "save") == null) {
+					Console.WriteLine("Server: cloud save of " + p.nick + " sent (" + p.save.Length + " chars)");
 					return Json(new JsonObject { ["save"] = p.save });
 				}
 				p.save = F(f, "save");
+				Console.WriteLine("Server: cloud save of " + p.nick + " stored: " + p.save);
 				return Ok();
 			case "updateFriend":
 			case "updateGFriend":

@@ -1,0 +1,160 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// <summary>Jobs 16-23 and 25: the menu's others, profile and settings tabs, cloud save and the rating prompt, played through the start.</summary>
+public class MenuJobsTests {
+	const string M = "Menu(Clone)/", Others = M + "Tabs/Others/", Profile = M + "Tabs/Profile/", Settings = M + "Tabs/Settings";
+	const string OpenOthers = "press " + M + "Bar/Others; press " + Others + "Home/";
+	const string Leaders = Others + "Leaders", Bugs = Others + "Bugs";
+
+	static string Play1(string commands, string device = null) {
+		string o = Play.Run(device ?? Play.NewDevice(), Play.Register + "; " + commands);
+		Assert.DoesNotContain("error:", o);
+		return o;
+	}
+
+	/// <summary>What the given command printed, at its first (or last) run.</summary>
+	static string Out(string o, string command, bool last = false) {
+		IEnumerable<string> runs = o.Split("\n> ").Where(p => p.StartsWith(command + "\n"));
+		return last ? runs.Last() : runs.First();
+	}
+
+	[Fact]
+	public void Job16Checkin() {
+		string c = Others + "Checkin";
+		string o = Play1(OpenOthers + "Checkin; show " + c + "; call " + c + " collect; wait 1; show " + c + "; show " + M + "Hud/Coins; call " + c + " collect; wait 1; show " + M + "Hud/Coins");
+		Assert.Contains(c + "/Reward: Day 1 reward\nCoins 500", o);
+		Assert.Contains(c + "/Collect/Label: Collect\n", o);
+		Assert.Contains(c + "/Collect/Label: Collected", o);
+		Assert.Contains(M + "Hud/Coins: 1500", o);
+		Assert.Contains(M + "Hud/Coins: 1500", Out(o, "show " + M + "Hud/Coins", true));
+	}
+
+	[Fact]
+	public void Job17Mail() {
+		string box = Others + "MailBox/", mail = Others + "Mail";
+		string o = Play1("show " + M + "Hud/Mail; press " + M + "Hud/Mail; wait 1; show " + Others + "MailBox; show " + M + "Hud/Mail; press " + box + "Row(Clone)#2; wait 1; show "
+			+ mail + "; call " + mail + " collectReward; wait 1; show " + mail + "/Attachment; show " + M + "Hud/Gems; call " + mail + " deleteMail; wait 1; show " + Others + "MailBox");
+		Assert.Contains(M + "Hud/Mail/Alert [img_alert]", Out(o, "show " + M + "Hud/Mail"));
+		Assert.DoesNotContain("Alert", Out(o, "show " + M + "Hud/Mail", true));
+		Assert.Contains(box + "Row(Clone)#2/Subject: Welcome!", o);
+		Assert.Contains(box + "Row(Clone)#2/State: Unread", o);
+		Assert.Contains(mail + "/Body: From: Dungeon Keeper\nSubject: Welcome!", o);
+		Assert.Contains(mail + "/Attachment/Label: Attachment:\nGems 10", o);
+		Assert.Contains(mail + "/Attachment/Collect/Label: Collected", o);
+		Assert.Contains(M + "Hud/Gems: 20", o);
+		string after = Out(o, "show " + Others + "MailBox", true);
+		Assert.Contains("Subject: Daily check-in", after);
+		Assert.Contains("Subject: A gift of time", after);
+		Assert.DoesNotContain("Welcome!", after);
+	}
+
+	[Fact]
+	public void Job18Leaderboards() {
+		string o = Play1(OpenOthers + "Leaders; show " + Leaders + "; press " + Leaders + "/Top; show " + Leaders + "/Board; press " + Leaders
+			+ "/Coin; show " + Leaders + "/Title; press " + Leaders + "/Friends; press " + Leaders + "/Trophy; show " + Leaders);
+		Assert.Contains(Leaders + "/Title: Level Leaderboard", o);
+		Assert.Contains(Leaders + "/MyRank/Value: No.1", o);
+		Assert.Contains(Leaders + "/Board/Body: [FF0000]No.1\u3000Alice\u3000", o);
+		Assert.Matches(Regex.Escape(Leaders + "/Board/Body: No.1\u3000Alice\u3000") + "\u3000*0\n", o);
+		Assert.Contains(Leaders + "/Title: Coins Leaderboard", o);
+		Assert.Contains(Leaders + "/Title: Trophies Leaderboard", o);
+		Assert.Equal(2, Regex.Matches(o, Regex.Escape("Body: [FF0000]No.1\u3000Alice")).Count);
+	}
+
+	[Fact]
+	public void Job19Profile() {
+		string device = Play.NewDevice();
+		string o = Play1("press " + M + "Bar/Profile; wait 1; show " + M + "Tabs/Profile; press " + Profile + "Share; press " + Profile + "Share; press "
+			+ Profile + "GoogleShare; press " + Profile + "Invite; wait 1; show " + M + "Hud/Coins", device);
+		string stats = "Play time:0.00 hours, Best score:0, Best combo:0, Rank:1";
+		Assert.Contains(Profile + "PlayTime/Value: 0.00 hours", o);
+		Assert.Contains(Profile + "HiScore/Value: 0", o);
+		Assert.Contains(Profile + "HiCombo/Value: 0", o);
+		Assert.Contains(Profile + "Rank/Value: 1", o);
+		Assert.Contains("Facebook: logged in as 100000000000001", o);
+		Assert.True(File.Exists(Path.Combine(device, "100000000000001.png")), "the Facebook login loads and keeps the profile picture");
+		Assert.Matches("Facebook: post: .*" + Regex.Escape(stats), o);
+		Assert.Contains("Share (com.google.android.apps.plus): ", o);
+		Assert.Contains(stats + " [image]", o);
+		Assert.Contains("Facebook: app request", o);
+		Assert.Contains(M + "Hud/Coins: 3000", o);
+	}
+
+	[Fact]
+	public void Job20Trophies() {
+		string o = Play1("press " + M + "Bar/Profile; press " + Profile + "Trophies; wait 1; press " + Profile + "GoogleShare; wait 6; press " + Profile + "Trophies");
+		string trophies = "press " + Profile + "Trophies";
+		Assert.Matches("Google Play: connected as Google Player[^>]*Achievements: 0 unlocked", Out(o, trophies));
+		Assert.Contains("Google Play: achievement unlocked achievement_080", o);
+		Assert.DoesNotContain("connected", Out(o, trophies, true));
+		Assert.Contains("Achievements: 1 unlocked: achievement_080", Out(o, trophies, true));
+	}
+
+	[Fact]
+	public void Job21BugReport() {
+		string o = Play1(OpenOthers + "Bugs; wait 1; show " + Bugs + "/Log; type " + Bugs + "/Input The timer froze; call " + Bugs + "/Input OnSubmit; wait 1; show "
+			+ Bugs + "/Log; press " + Bugs + "/Back; press " + Others + "Home/Bugs; wait 1; show " + Bugs + "/Log");
+		string log = "show " + Bugs + "/Log", first = Out(o, log), sent = o.Split("\n> ").Where(p => p.StartsWith(log)).ElementAt(1);
+		Assert.Contains(Bugs + "/Log | [FF0000]Hello! Tell us about any problem you found.[-]", first);
+		Assert.DoesNotContain("Alice", first);
+		Assert.Contains(Bugs + "/Log | Alice: The timer froze", sent);
+		Assert.Contains(Bugs + "/Log | [FF0000]Thanks! We received your message and will reply soon.[-]", sent);
+		Assert.Contains(Bugs + "/Log | Alice: The timer froze\n" + Bugs + "/Log | Support: Thank you for your message!", Out(o, log, true));
+	}
+
+	[Fact]
+	public void Job22Settings() {
+		string s = Settings + "/";
+		string o = Play1("press " + M + "Bar/Settings; show " + s + "Sound; call " + s + "Sound set_value 0.3; call " + s + "Music set_value 0.6; call " + Settings
+			+ " applyMusic; press " + s + "Jp; call " + Settings + " applySettings; press " + M + "Bar/Profile; show " + Profile + "PlayTime; press " + M + "Bar/Settings; show " + Settings);
+		Assert.Contains(s + "Sound (1.00)", o);
+		Assert.Contains(Profile + "PlayTime: プレイ時間", o);
+		Assert.Contains(Profile + "PlayTime/Value: 0.00時間", o);
+		Assert.Contains(s + "Sound (0.30)", o);
+		Assert.Contains(s + "Music (0.60)", o);
+	}
+
+	// Each run has its own fresh server, so the login's download finds no cloud copy and the local one stays;
+	// what one run can show is the download asked at login and the upload after each save while cloud save is on.
+	[Fact]
+	public void Job23CloudSave() {
+		string s = Settings + "/";
+		string o = Play1("show " + M + "Hud/Coins; " + OpenOthers + "Checkin; call " + Others + "Checkin collect; wait 2; press " + M + "Bar/Settings; press " + s
+			+ "CloudOff; call " + Settings + " applySettings; wait 2; " + OpenOthers + "MailBox; press " + Others + "MailBox/Row(Clone)#2; call " + Others
+			+ "Mail collectReward; wait 2; press " + M + "Bar/Settings; press " + s + "CloudOn; call " + Settings + " applySettings; wait 2");
+		Assert.Contains("Server: cloud save of Alice sent (0 chars)", o);
+		Assert.Contains(M + "Hud/Coins: 1000", o);
+		List<string> stored = Regex.Matches(o, "Server: cloud save of Alice stored: (.*)").Select(x => x.Groups[1].Value).ToList();
+		Assert.Contains(stored, x => x.Contains("\"coin\":1500,") && x.Contains("\"gem\":10,") && x.Contains("\"cloudSave\":1"));
+		Assert.DoesNotContain(stored, x => x.Contains("\"cloudSave\":0"));
+		Assert.Contains("\"gem\":20,", stored.Last());
+		Assert.Contains("\"cloudSave\":1", stored.Last());
+	}
+
+	// A device whose first nine stages have a star each; after the next result the prompt shows, once.
+	[Fact]
+	public void Job25RatingPrompt() {
+		string device = Play.NewDevice();
+		Dictionary<string, object> save = new Dictionary<string, object> {
+			["playerName"] = "Alice", ["level"] = 1, ["coin"] = 1000, ["energyCurrent"] = 20, ["sound"] = 1, ["music"] = 1, ["lang"] = "en", ["cloudSave"] = 1,
+			["fbID"] = "", ["googleID"] = ""
+		};
+		for(int i = 1; i <= 9; i++)
+			save["L0" + i] = new Dictionary<string, int> {["starEarned"] = 1, ["myScore"] = 300};
+		File.WriteAllText(Path.Combine(device, "prefs.json"), JsonSerializer.Serialize(new Dictionary<string, string> {
+			["data"] = GameSecurity.StringCipher.Encrypt(JsonSerializer.Serialize(save))
+		}));
+		string level = M + "Tabs/Level/Panels/";
+		string quiz = "press " + level + "List/Level; press " + level + "Stages/Stage; press " + level + "Begin/Start; wait 70; press Quiz(Clone)/Result/Back; wait 2";
+		string o = Play.Run(device, "wait 5; press Screens/Login/Main/Start; wait 8; " + quiz + "; dialog yes; " + quiz);
+		Assert.DoesNotContain("error:", o);
+		Assert.Equal(2, Regex.Matches(o, "Quiz\\(Clone\\)/Result/Back\nSound: Click").Count);
+		Assert.Single(Regex.Matches(o, Regex.Escape("Dialog: Rate us | Enjoying the game? Please rate it! [Yes/Later]")));
+		Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=", o);
+	}
+}
