@@ -1,7 +1,6 @@
 // Stand-in for the plug-ins' singleton base (SA_Singleton) and the stand-in account settings the plug-in stand-ins read.
 using System;
 using System.Collections.Generic;
-using System.Text;
 
 /// <summary>
 /// Lazily created single instance of T; a plain object, no GameObject needed.
@@ -42,23 +41,6 @@ static class PluginSettings {
 	/// The string as a quoted JSON string.
 	/// </summary>
 	public static string Quote(string s) {
-		StringBuilder sb = new StringBuilder("\"");
-		foreach(char c in s ?? string.Empty) {
-			switch(c) {
-			case '"': sb.Append("\\\""); break;
-			case '\\': sb.Append("\\\\"); break;
-			case '\n': sb.Append("\\n"); break;
-			case '\r': sb.Append("\\r"); break;
-			case '\t': sb.Append("\\t"); break;
-			default:
-				if(c < ' ') {
-					sb.Append("\\u").Append(((int)c).ToString("x4"));
-				} else {
-					sb.Append(c);
-				}
-				break;
-			}
-		}
-		return sb.Append('"').ToString();
+		return new SimpleJSON.JSONData(s ?? string.Empty, true).ToString();
 	}
 }
