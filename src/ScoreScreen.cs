@@ -34,6 +34,7 @@ public class ScoreScreen : MonoBehaviour {
 	private int xCount;
 	
 	private static StringBuilder sb;
+	private IEnumerator xpAnimation;
 	
 	public void setup(int score, int coin, int xp, int combo, LevelData quiz, float time, float tUsed,int q,int o,int x) {
 		_score = score;
@@ -110,7 +111,7 @@ public class ScoreScreen : MonoBehaviour {
 		if (_combo==_quiz.questionCount)
 			lvlJSON[PlayerData.instance.currentQuiz]["fullCombo"].AsInt = 1;
 		
-		StartCoroutine(showXP());
+		StartCoroutine(xpAnimation = showXP());
 		
 		
 		//update GameData
@@ -414,6 +415,15 @@ public class ScoreScreen : MonoBehaviour {
 	
 	void OnDisable() {
 		AdsController.hideBanner ();		
+		// Left before the XP bar ended (the menu is shown by then): the rest of it runs at once,
+		// then the menu is redrawn and saved with the run's XP and level.
+		if (xpAnimation.MoveNext()) {
+			while (xpAnimation.MoveNext()) {}
+			if (PlayerData.instance.energyCurrent == PlayerData.instance.energyMax)
+				MainMenuController.instance.stopEnergyCountDown();
+			MainMenuController.instance.updateHUD();
+			PlayerData.save();
+		}
 	}
 	
 	void showAd() {
@@ -534,8 +544,7 @@ public class ScoreScreen : MonoBehaviour {
 			yield return null;
 		}
 		
-		// The XP total is only added after the animation ends. If the object is destroyed first,
-		// this XP is not added.
+		// The XP total is added when the animation ends; OnDisable ends it at once if the result is left first.
 		PlayerData.instance.xp = (GameSecurity.safeInt)((int)PlayerData.instance.xp + _xp);
 	}
 

@@ -15,8 +15,15 @@ public class PlayJobsTests {
 	/// <summary>Starts the quiz and lets the time run out without an answer.</summary>
 	const string TimeOut = "press " + B + "Start; wait 70";
 
-	static string Run(string commands) {
-		return Play.Run(Play.NewDevice(), commands);
+	static string Run(string commands, params string[] options) {
+		return Play.Run(Play.NewDevice(), commands, options);
+	}
+
+	/// <summary>The start's options for the default server seed with the special bonus's XP share changed (-1: a run gives no XP).</summary>
+	static string[] XpBonus(string bonus) {
+		string seed = Path.Combine(Play.NewDevice(), "seed.json");
+		File.WriteAllText(seed, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")).Replace("\"xpBonus\": 0.5", "\"xpBonus\": " + bonus));
+		return new[] {"--seed", seed};
 	}
 
 	/// <summary>What the start printed for the n-th command that is exactly cmd (up to the next command).</summary>
@@ -60,7 +67,7 @@ public class PlayJobsTests {
 	public void Job07MenuHud() {
 		string output = Run(Play.Register + "; show Menu(Clone)/Hud; press Menu(Clone)/Bar/Profile; wait 1; show Menu(Clone)/Tabs; "
 			+ "press Menu(Clone)/Bar/Level; wait 1; show Menu(Clone)/Tabs; " + ToBegin + "; " + PlayL01 + "; press " + Q + "Result/Back; wait 1; "
-			+ "show Menu(Clone)/Hud; wait 3; show Menu(Clone)/Hud");
+			+ "show Menu(Clone)/Hud; wait 3; show Menu(Clone)/Hud", XpBonus("-1"));
 		string start = Part(output, "show Menu(Clone)/Hud");
 		foreach(string line in new[] {"Name: Alice", "Level: Lv 1", "Xp: 0.0%", "Coins: 1000", "Credits: 20", "Gems: 10", "Energy: 20/20", "Mail/Alert [img_alert]"})
 			Assert.Contains(Hud + line, start);
@@ -233,14 +240,20 @@ public class PlayJobsTests {
 		Assert.DoesNotContain(R + "Next", lost);
 		Assert.Contains(B + "Stage: " + stage, Part(output, "show " + B + "Stage", 2));
 		Assert.Contains(P + "List/Level/Name: Cave of Sums", Part(output, "show " + P + "List"));
+		// left at once, during the XP bar: the run's XP (x10: 300 or 150) and its level-ups count as if waited for
+		output = Run(Play.Register + "; " + ToBegin + "; " + PlayL01 + "; show " + R + "WinLose; press " + R + "Back; wait 1; show Menu(Clone)/Hud", XpBonus("9"));
+		string hud = Part(output, "show Menu(Clone)/Hud");
+		bool won = Part(output, "show " + R + "WinLose").Contains("[a04]");
+		Assert.Contains(Hud + (won ? "Level: Lv 5" : "Level: Lv 4"), hud);
+		Assert.Contains(Hud + (won ? "Xp: 51.9%" : "Xp: 16.7%"), hud);
 	}
 
 	[Fact]
 	public void Job12QuickBuy() {
-		// ten plays of 2 energy each, each left at once for the next (before the result adds XP, so no level-up refills energy)
+		// ten plays of 2 energy each, with no XP (so no level-up refills energy)
 		string play = "; " + PlayL01 + "; press " + Q + "Result/Retry; wait 1";
 		string output = Run(Play.Register + "; " + ToBegin + string.Concat(Enumerable.Repeat(play, 10)) + "; show " + Hud + "Energy; show " + B
-			+ "Start; press " + B + "Start; show " + B + "QuickBuy; press " + B + "QuickBuy/Buy; wait 1; show " + B + "Start; show Menu(Clone)/Hud");
+			+ "Start; press " + B + "Start; show " + B + "QuickBuy; press " + B + "QuickBuy/Buy; wait 1; show " + B + "Start; show Menu(Clone)/Hud", XpBonus("-1"));
 		Assert.Contains(Hud + "Energy: 0/20", Part(output, "show " + Hud + "Energy"));
 		Assert.Contains(B + "Start/Label: Not enough energy", Part(output, "show " + B + "Start"));
 		Assert.Contains(B + "QuickBuy/Text: Refill energy for 3 gems?", Part(output, "show " + B + "QuickBuy"));
