@@ -307,12 +307,12 @@ public class PlayJobsTests {
 	[Fact]
 	public void Job15GemPurchase() {
 		string G = Shop + "Gems/";
-		string output = Run(Play.Register + "; press Menu(Clone)/Bar/Shop; press " + Shop + "ShowGems; wait 1; show " + Shop.TrimEnd('/') + "; press " + G + "Gem10; wait 1; press "
-			+ G + "Gem850; wait 1; show " + Hud + "Gems");
+		string output = Run(Play.Register + "; press Menu(Clone)/Bar/Shop; press " + Shop + "ShowGems; wait 1; show " + Shop.TrimEnd('/') + "; offline; press " + G + "Gem10; wait 1; online; press "
+			+ G + "Gem10; wait 1; press " + G + "Gem850; wait 1; show " + Hud + "Gems");
 		string gems = Part(output, "show " + Shop);
 		Assert.Contains(G + "Gem850/Count: 1275 gems", gems);
 		Assert.DoesNotContain(Shop + "Items/", gems);
-		// the billing stand-in answers unpaid: nothing is added
+		// a press offline gets no transaction ID and blocks no later one; the billing stand-in answers unpaid: nothing is added
 		Assert.Contains("Billing: purchase of currency.gem.10 not paid", output);
 		Assert.Contains("Billing: purchase of currency.gem.850 not paid", output);
 		Assert.Contains(Hud + "Gems: 10", Part(output, "show " + Hud + "Gems"));

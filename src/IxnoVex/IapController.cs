@@ -108,11 +108,14 @@ namespace IxnoVex {
 		}
 		
 		/// <summary>
-		/// If the server gives no ID, isBuying stays true and further buys are ignored.
+		/// If the server gives no ID, the purchase lock is released and the error reported.
 		/// </summary>
 		void OnTransactionIdReceived(string error, string message) {
 			if(error == null && message != null) {
 				AndroidInAppPurchaseManager.instance.purchase(skuCache, message);
+			} else {
+				isBuying = false;
+				OnTransactionCompleted(error, null);
 			}
 		}
 		
