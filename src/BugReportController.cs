@@ -38,8 +38,7 @@ public class BugReportController : MonoBehaviour
 		
 	private void OnQnASent(string error, string message)
 	{
-		// This runs even when sending failed, because error is not checked.
-		if (firstEnq)
+		if (error == null && firstEnq)
 		{
 			textList.Add("[FF0000]" + TextLocalization.Language.text("bugreportAutoReply") + "[-]");
 			firstEnq = false;

@@ -97,14 +97,16 @@ public class MenuJobsTests {
 
 	[Fact]
 	public void Job21BugReport() {
-		string o = Play1(OpenOthers + "Bugs; wait 1; show " + Bugs + "/Log; type " + Bugs + "/Input The timer froze; call " + Bugs + "/Input OnSubmit; wait 1; show "
+		string o = Play1(OpenOthers + "Bugs; wait 1; show " + Bugs + "/Log; offline; type " + Bugs + "/Input It froze; call " + Bugs + "/Input OnSubmit; wait 1; online; type " + Bugs
+			+ "/Input The timer froze; call " + Bugs + "/Input OnSubmit; wait 1; show "
 			+ Bugs + "/Log; press " + Bugs + "/Back; press " + Others + "Home/Bugs; wait 1; show " + Bugs + "/Log");
 		string log = "show " + Bugs + "/Log", first = Out(o, log), sent = o.Split("\n> ").Where(p => p.StartsWith(log)).ElementAt(1);
 		Assert.Contains(Bugs + "/Log | [FF0000]Hello! Tell us about any problem you found.[-]", first);
 		Assert.DoesNotContain("Alice", first);
-		Assert.Contains(Bugs + "/Log | Alice: The timer froze", sent);
-		Assert.Contains(Bugs + "/Log | [FF0000]Thanks! We received your message and will reply soon.[-]", sent);
+		// a message that failed to send gets no auto-reply; the first one sent does
+		Assert.Contains(Bugs + "/Log | Alice: It froze\n" + Bugs + "/Log | Alice: The timer froze\n" + Bugs + "/Log | [FF0000]Thanks! We received your message and will reply soon.[-]", sent);
 		Assert.Contains(Bugs + "/Log | Alice: The timer froze\n" + Bugs + "/Log | Support: Thank you for your message!", Out(o, log, true));
+		Assert.DoesNotContain("It froze", Out(o, log, true));
 	}
 
 	[Fact]
