@@ -16,6 +16,7 @@ public class ConvertGemButton : MonoBehaviour
         }
 	}
     private void OnPress(bool pressed){
+        available = PlayerData.instance.gem > 0;
         if(!available)return;
         if(pressed){
             mySprite.color=Color.gray;

@@ -9,6 +9,7 @@ public class ItemBuyButton : MonoBehaviour
         mySprite.color=activated?Color.white : Color.grey;
     }
     private void OnPress(bool pressed){
+        ItemShopPanel.instance.select((ItemType)ItemShopPanel.instance.selected);
         if(!activated){
             ItemShopPanel.instance.DisabledBuy();
             return;

@@ -7,7 +7,7 @@ public class ItemShopPanel : MonoBehaviour
     public UILabel itemNameLabel;
     public UILabel itemDesLabel;
     public shopItemButton[] items=new shopItemButton[16];
-    private int selected = 0;
+    internal int selected = 0;
     private ItemCost price;
     public static ItemShopPanel instance;
     void OnEnable(){

@@ -16,7 +16,7 @@ public class QuickBuyButton : MonoBehaviour{
 		else{
 			MasterAudio.PlaySoundAndForget("Click");
 			mySprite.color = Color.white;
-			if(item!=ItemType.none){
+			if(item!=ItemType.none && PlayerData.canAfford(ItemCost.of(item))){
 				if(item == ItemType.energyFull){
 					// -1 is passed for the full refill.
 					PlayerData.refillEnergy(-1);

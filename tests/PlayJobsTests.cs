@@ -253,7 +253,9 @@ public class PlayJobsTests {
 		// ten plays of 2 energy each, with no XP (so no level-up refills energy)
 		string play = "; " + PlayL01 + "; press " + Q + "Result/Retry; wait 1";
 		string output = Run(Play.Register + "; " + ToBegin + string.Concat(Enumerable.Repeat(play, 10)) + "; show " + Hud + "Energy; show " + B
-			+ "Start; press " + B + "Start; show " + B + "QuickBuy; press " + B + "QuickBuy/Buy; wait 1; show " + B + "Start; show Menu(Clone)/Hud", XpBonus("-1"));
+			+ "Start; press " + B + "Start; show " + B + "QuickBuy; press " + B + "QuickBuy/Buy; wait 1; show " + B + "Start; show Menu(Clone)/Hud"
+			+ string.Concat(Enumerable.Repeat(play, 10)) + "; press " + B + "Start; press " + Hud + "AddGems" + string.Concat(Enumerable.Repeat("; press Menu(Clone)/GemConvert/Coin", 5))
+			+ "; press Menu(Clone)/GemConvert/Close; press " + B + "QuickBuy/Buy; wait 1; show Menu(Clone)/Hud", XpBonus("-1"));
 		Assert.Contains(Hud + "Energy: 0/20", Part(output, "show " + Hud + "Energy"));
 		Assert.Contains(B + "Start/Label: Not enough energy", Part(output, "show " + B + "Start"));
 		Assert.Contains(B + "QuickBuy/Text: Refill energy for 3 gems?", Part(output, "show " + B + "QuickBuy"));
@@ -263,6 +265,10 @@ public class PlayJobsTests {
 		Assert.Contains(Hud + "Energy: 20/20", hud);
 		Assert.Contains(Hud + "Gems: 7", hud);
 		Assert.DoesNotContain(Hud + "Refill", hud);
+		// the gems converted to 2 while the offer is open: the refill is not sold
+		hud = Part(output, "show Menu(Clone)/Hud", 2);
+		Assert.Contains(Hud + "Gems: 2", hud);
+		Assert.Contains(Hud + "Energy: 0/20", hud);
 	}
 
 	[Fact]
@@ -270,7 +276,7 @@ public class PlayJobsTests {
 		string I = Shop + "Items/", buy = "; press " + I + "Buy";
 		string output = Run(Play.Register + "; press Menu(Clone)/Bar/Shop; wait 1; press " + I + "time3; show " + I.TrimEnd('/') + "; press " + I + "time1; show " + I.TrimEnd('/')
 			+ string.Concat(Enumerable.Repeat(buy, 5)) + "; show " + I + "time1; show " + Hud + "Coins" + buy + "; show Menu(Clone)/GemConvert; press Menu(Clone)/GemConvert/Coin; "
-			+ "press Menu(Clone)/GemConvert/Close; press " + I + "time1" + string.Concat(Enumerable.Repeat(buy, 5)) + "; show " + I + "time1; show Menu(Clone)");
+			+ "press Menu(Clone)/GemConvert/Close" + string.Concat(Enumerable.Repeat(buy, 5)) + "; show " + I + "time1; show Menu(Clone)");
 		string credit = Part(output, "show " + I), coin = Part(output, "show " + I, 2);
 		Assert.Contains(I + "Currency [img_playinfo5]", credit);
 		Assert.Contains(I + "Price: 5", credit);
@@ -281,7 +287,7 @@ public class PlayJobsTests {
 		Assert.Contains(I + "time1/Count: x5", Part(output, "show " + I + "time1"));
 		Assert.Contains(Hud + "Coins: 0", Part(output, "show " + Hud + "Coins"));
 		Assert.Contains("Menu(Clone)/GemConvert/Coin [img_playinfo3]", Part(output, "show Menu(Clone)/GemConvert"));
-		// a gem for 1000 coins, then four more to the stock limit of 9; the fifth press buys nothing
+		// a gem for 1000 coins, then Buy buys four more to the stock limit of 9; the fifth press buys nothing
 		Assert.Contains(I + "time1/Count: x9", Part(output, "show " + I + "time1", 2));
 		string end = Part(output, "show Menu(Clone)");
 		Assert.Contains(Hud + "Coins: 200", end);
@@ -292,15 +298,17 @@ public class PlayJobsTests {
 	[Fact]
 	public void Job14GemConversion() {
 		string output = Run(Play.Register + "; press " + Hud + "AddGems; show Menu(Clone)/GemConvert; press Menu(Clone)/GemConvert/Coin; show Menu(Clone)/Hud; "
-			+ "press Menu(Clone)/GemConvert/Credit; press Menu(Clone)/GemConvert/Close; show Menu(Clone)");
+			+ "press Menu(Clone)/GemConvert/Credit" + string.Concat(Enumerable.Repeat("; press Menu(Clone)/GemConvert/Coin", 9)) + "; press Menu(Clone)/GemConvert/Credit; "
+			+ "press Menu(Clone)/GemConvert/Close; show Menu(Clone)");
 		Assert.Contains("Menu(Clone)/GemConvert/Text: One gem for 1000 coins or 5 credits", Part(output, "show Menu(Clone)/GemConvert"));
 		string coins = Part(output, "show Menu(Clone)/Hud");
 		Assert.Contains(Hud + "Coins: 2000", coins);
 		Assert.Contains(Hud + "Gems: 9", coins);
 		string end = Part(output, "show Menu(Clone)");
+		// the gems used up by Coin: Credit converts no more
 		Assert.Contains(Hud + "Credits: 25", end);
-		Assert.Contains(Hud + "Gems: 8", end);
-		Assert.Contains(Hud + "Coins: 2000", end);
+		Assert.Contains(Hud + "Gems: 0", end);
+		Assert.Contains(Hud + "Coins: 10000", end);
 		Assert.DoesNotContain("GemConvert", end);
 	}
 
