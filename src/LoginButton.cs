@@ -7,7 +7,7 @@ public class LoginButton : MonoBehaviour {
 	public GameObject registerPanel;
 	public GameObject loadingPanel;
 
-	void Start () {
+	void Awake () {
 		mySprite = GetComponent<UISprite>();
 	}
 	

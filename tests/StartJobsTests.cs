@@ -80,6 +80,12 @@ public class StartJobsTests {
 		Assert.Contains(Hud + "Name: Bob", output);
 		Assert.Contains("List/Level/Name: Side Quest", output);
 		Assert.DoesNotContain("Weekend Trial", output);
+		// a player linked to Facebook gets the same alert and plays offline
+		string device = Play.NewDevice();
+		Play.Run(device, "wait 5; press Screens/Login/Main/Facebook; wait 10");
+		output = Play.Run(device, "wait 5; show Screens/Login/Offline; call Screens/Login LoadLevel; wait 3; show " + Hud + "Name", "--offline");
+		Assert.Contains("Screens/Login/Offline/Message: No connection. Play offline, or retry?", output);
+		Assert.Contains(Hud + "Name: Facebook Player", output);
 	}
 
 	[Fact]
