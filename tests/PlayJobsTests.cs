@@ -98,9 +98,10 @@ public class PlayJobsTests {
 		Assert.Contains("List/Level/Name: Cave of Sums", main);
 		Assert.Contains("List/Level/Done: 0/3", main);
 		Assert.DoesNotContain("List/Level(Clone)", main);
-		// side quests with their time left counting down
+		// the bundled side quest untimed, the server's with their time left counting down
 		string side = Part(output, "show " + P + "List", 2), later = Part(output, "show " + P + "List", 3);
 		Assert.Contains("List/Level/Name: Side Quest", side);
+		Assert.DoesNotContain("List/Level/Timer", side);
 		Assert.Contains("List/Level(Clone)/Name: Weekend Trial", side);
 		Func<string, int> timer = s => (Label(s, P + "List/Level(Clone)/Timer") ?? "0").Split(':').Aggregate(0, (t, v) => t * 60 + int.Parse(v));
 		Assert.InRange(timer(side), 71 * 3600, 72 * 3600);

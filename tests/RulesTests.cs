@@ -374,7 +374,7 @@ public class RulesTests : IDisposable {
 		Assert.Equal("AddTen 60 3,PowerMultTenNeg 40 2", string.Join(",", d.questions.Select(x => x.type + " " + x.rate + " " + x.error)));
 		Assert.Equal("AlgebraPowerDivAlgebra 100 4", string.Join(",", d.bonusQuestions.Select(x => x.type + " " + x.rate + " " + x.error)));
 
-		// held extra levels over the bundled S01 (lvlSide, 86400 s) and S02 (lvlSide, untimed)
+		// held extra levels over the bundled S01 and S02 (lvlSide, both untimed)
 		SetStatic(typeof(PlayerProfile), "ExtraLvlCache", new[] {
 			new ExtraLevel { levelID = "S01", levelData = Level("lvlSide", "held1"), remainingSeconds = 700, taken = 0 },
 			new ExtraLevel { levelID = "X05", levelData = Level("trial", "trial1"), remainingSeconds = 500, taken = 1 },
@@ -406,7 +406,7 @@ public class RulesTests : IDisposable {
 		Assert.Equal(new[] { "lvlSide" }, c.extralvlList);
 		Assert.Equal("subSide1", LevelDataController.getLevel("S01", true).subLvlName);
 		Assert.Equal(698f, (float)side);
-		Assert.Equal(86398f, (float)c.extralvlTimer[0]);
+		Assert.Null(c.extralvlTimer[0]);
 
 		// the lists MenuLevelPanel indexes by button position line up after a taken level left the name list
 		float[] shown = names.Select(n => n == "lvlSide" ? 700f : 1000f).ToArray();
