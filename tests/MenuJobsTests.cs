@@ -58,12 +58,12 @@ public class MenuJobsTests {
 		string o = Play1(OpenOthers + "Leaders; show " + Leaders + "; press " + Leaders + "/Top; show " + Leaders + "/Board; press " + Leaders
 			+ "/Coin; show " + Leaders + "/Title; press " + Leaders + "/Friends; press " + Leaders + "/Trophy; show " + Leaders);
 		Assert.Contains(Leaders + "/Title: Level Leaderboard", o);
-		Assert.Contains(Leaders + "/MyRank/Value: No.1", o);
-		Assert.Contains(Leaders + "/Board/Body: [FF0000]No.1\u3000Alice\u3000", o);
-		Assert.Matches(Regex.Escape(Leaders + "/Board/Body: No.1\u3000Alice\u3000") + "\u3000*0\n", o);
+		Assert.Contains(Leaders + "/MyRank/Value: No.6", o);
+		Assert.Matches(Regex.Escape("No.5\u3000Emil") + "\u3000*2\n" + Regex.Escape("[FF0000]No.6\u3000Alice"), o);
+		Assert.Matches(Regex.Escape(Leaders + "/Board/Body: No.1\u3000Fiona") + "\u3000*20\nNo.2\u3000Bella\u3000*12\n(No.\\d\u3000\\w+\u3000*\\d\n){3}No.6\u3000Alice\u3000*0\n", o);
 		Assert.Contains(Leaders + "/Title: Coins Leaderboard", o);
 		Assert.Contains(Leaders + "/Title: Trophies Leaderboard", o);
-		Assert.Equal(2, Regex.Matches(o, Regex.Escape("Body: [FF0000]No.1\u3000Alice")).Count);
+		Assert.Single(Regex.Matches(o, Regex.Escape("Body: [FF0000]No.1\u3000Alice")));
 	}
 
 	[Fact]
@@ -71,18 +71,21 @@ public class MenuJobsTests {
 		string device = Play.NewDevice();
 		string o = Play1("press " + M + "Bar/Profile; wait 1; show " + M + "Tabs/Profile; press " + Profile + "Share; press " + Profile + "Share; press "
 			+ Profile + "GoogleShare; press " + Profile + "Invite; wait 1; show " + M + "Hud/Coins", device);
-		string stats = "Play time:0.00 hours, Best score:0, Best combo:0, Rank:1";
+		string stats = "Play time:0.00 hours, Best score:0, Best combo:0, Rank:6";
 		Assert.Contains(Profile + "PlayTime/Value: 0.00 hours", o);
 		Assert.Contains(Profile + "HiScore/Value: 0", o);
 		Assert.Contains(Profile + "HiCombo/Value: 0", o);
-		Assert.Contains(Profile + "Rank/Value: 1", o);
+		Assert.Contains(Profile + "Rank/Value: 6", o);
 		Assert.Contains("Facebook: logged in as 100000000000001", o);
 		Assert.True(File.Exists(Path.Combine(device, "100000000000001.png")), "the Facebook login loads and keeps the profile picture");
 		Assert.Matches("Facebook: post: .*" + Regex.Escape(stats), o);
 		Assert.Contains("Share (com.google.android.apps.plus): ", o);
 		Assert.Contains(stats + " [image]", o);
 		Assert.Contains("Facebook: app request", o);
-		Assert.Contains(M + "Hud/Coins: 3000", o);
+		Assert.Contains(M + "Hud/Coins: 5000", o);
+		o = Play.Run(Play.NewDevice(), "wait 5; press Screens/Login/Main/Facebook; wait 10; press " + M + "Bar/Profile; press " + Profile + "Trophies; press " + M + "Bar/Others; press "
+			+ M + "Bar/Profile", "FB_USER_ID=100000000000002");
+		Assert.Contains("Google Play: achievement unlocked achievement_074", o);
 	}
 
 	[Fact]
@@ -121,8 +124,8 @@ public class MenuJobsTests {
 		Assert.Contains(s + "Music (0.60)", o);
 	}
 
-	// Each run has its own fresh server, so the login's download finds no cloud copy and the local one stays;
-	// what one run can show is the download asked at login and the upload after each save while cloud save is on.
+	// A new player's login finds no cloud copy and the local one stays; uploads follow each save while cloud save is on.
+	// A new device signing in with a seeded player's Facebook id gets that player's copy; at the next start (a fresh server) the newer local copy wins.
 	[Fact]
 	public void Job23CloudSave() {
 		string s = Settings + "/";
@@ -136,6 +139,12 @@ public class MenuJobsTests {
 		Assert.DoesNotContain(stored, x => x.Contains("\"cloudSave\":0"));
 		Assert.Contains("\"gem\":20,", stored.Last());
 		Assert.Contains("\"cloudSave\":1", stored.Last());
+		string device = Play.NewDevice(), login = "wait 5; press Screens/Login/Main/Facebook; wait 10; show " + M + "Hud", carlos = "FB_USER_ID=100000000000003";
+		o = Play.Run(device, login + "; press " + M + "Tabs/Level/Panels/List/Level; show " + M + "Tabs/Level/Panels/Stages/Stage; " + OpenOthers + "Checkin; call " + Others + "Checkin collect; wait 2", carlos);
+		Assert.Contains(M + "Hud/Name: Carlos\n" + M + "Hud/Level: Lv 7", o);
+		Assert.Contains(M + "Hud/Coins: 6200", o);
+		Assert.Contains("Stages/Stage/Stars/Star2 [img_stage1]", o);
+		Assert.Contains(M + "Hud/Coins: 6700", Play.Run(device, login, carlos));
 	}
 
 	// A device whose first nine stages have a star each; after the next result the prompt shows, once.

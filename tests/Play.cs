@@ -11,7 +11,7 @@ static class Play {
 		return dir;
 	}
 
-	/// <summary>Runs the start on a device folder with the commands (one a line) and returns all it printed.</summary>
+	/// <summary>Runs the start on a device folder with the commands (one a line) and returns all it printed; an option NAME=VALUE is a setting.</summary>
 	public static string Run(string device, string commands, params string[] options) {
 		ProcessStartInfo start = new ProcessStartInfo("dotnet") {
 			RedirectStandardInput = true,
@@ -23,7 +23,10 @@ static class Play {
 		start.ArgumentList.Add("--data");
 		start.ArgumentList.Add(device);
 		foreach(string o in options)
-			start.ArgumentList.Add(o);
+			if(o.Contains('='))
+				start.Environment[o.Split('=')[0]] = o.Split('=')[1];
+			else
+				start.ArgumentList.Add(o);
 		using(Process p = Process.Start(start)) {
 			var error = p.StandardError.ReadToEndAsync();
 			var output = p.StandardOutput.ReadToEndAsync();

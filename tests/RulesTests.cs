@@ -552,6 +552,7 @@ public class RulesTests : IDisposable {
 	[Fact]
 	public void RulesLeaderboardIndexAcrossFetches() {
 		StartServer();
+		((System.Collections.IList)typeof(GameServer).GetField("players", Any).GetValue(server)).Clear(); // two players only, not the seed's
 		Application.persistentDataPath = dir + "-rival";
 		Login("Rival");
 		Assert.Null(Wait(cb => PlayerProfile.submitScore(cb, 3, 300, 0)).error);

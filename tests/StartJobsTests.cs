@@ -50,9 +50,11 @@ public class StartJobsTests {
 	[Fact]
 	public void Job04Facebook() {
 		string device = Play.NewDevice();
-		string output = Play.Run(device, "wait 5; press Screens/Login/Main/Facebook; wait 10; show " + Hud + "Name");
+		string output = Play.Run(device, "wait 5; press Screens/Login/Main/Facebook; wait 10; show " + Hud + "Name; press Menu(Clone)/Bar/Others; press Menu(Clone)/Tabs/Others/Home/Leaders; "
+			+ "press Menu(Clone)/Tabs/Others/Leaders/Friends; show Menu(Clone)/Tabs/Others/Leaders/Board");
 		Assert.Contains("Facebook: logged in as 100000000000001", output);
 		Assert.Contains(Hud + "Name: Facebook Player", output);
+		Assert.Matches("Board/Body: No.1\u3000Bella.*\nNo.2\u3000Carlos.*\nNo.3\u3000Dana.*\nNo.4\u3000Emil.*\n\\[FF0000\\]No.5\u3000Facebook Player", output);
 		Assert.True(File.Exists(Path.Combine(device, "100000000000001.png")), "profile picture not cached");
 		output = Play.Run(device, "wait 5; show Screens/Login");
 		Assert.DoesNotContain("Screens/Login/Main/Start", output);
@@ -62,11 +64,11 @@ public class StartJobsTests {
 	[Fact]
 	public void Job05Google() {
 		string output = Play.Run(Play.NewDevice(), "wait 5; press Screens/Login/Main/Google; wait 10; show " + Hud + "Name; "
-			+ "press Menu(Clone)/Bar/Profile; press Menu(Clone)/Tabs/Profile/Trophies");
+			+ "press Menu(Clone)/Bar/Profile; press Menu(Clone)/Tabs/Profile/Trophies", "GP_ACHIEVEMENTS=achievement_046");
 		Assert.Contains("Google Play: connected as Google Player (g100000001)", output);
 		Assert.Contains(Hud + "Name: Google Player", output);
-		Assert.Single(System.Text.RegularExpressions.Regex.Matches(output, "achievement unlocked achievement_046\n"));
-		Assert.Contains("Achievements: 9 unlocked", output);
+		Assert.DoesNotContain("achievement unlocked achievement_046", output);
+		Assert.Contains("Achievements: 9 unlocked: achievement_046, achievement_049", output);
 	}
 
 	[Fact]

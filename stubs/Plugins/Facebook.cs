@@ -36,7 +36,7 @@ public class SPFacebook : SA_Singleton<SPFacebook> {
 	public List<FacebookUserInfo> friendsList { get; private set; }
 
 	static string UserId { get { return PluginSettings.Get("FB_USER_ID", "100000000000001"); } }
-	static List<string> FriendIds { get { return PluginSettings.GetList("FB_FRIEND_IDS", "100000000000002,100000000000003"); } }
+	static List<string> FriendIds { get { return PluginSettings.GetList("FB_FRIEND_IDS", "100000000000002,100000000000003,100000000000004,100000000000005"); } }
 
 	public SPFacebook() {
 		friendsList = new List<FacebookUserInfo>();

@@ -1,4 +1,4 @@
-// Stand-in for the Google Play Games plug-in: a local player whose id, name and friends come from GP_PLAYER_ID, GP_PLAYER_NAME and GP_FRIEND_IDS.
+// Stand-in for the Google Play Games plug-in: a local player whose id, name and friends come from GP_PLAYER_ID, GP_PLAYER_NAME and GP_FRIEND_IDS; the achievements already unlocked on the account from GP_ACHIEVEMENTS.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -58,7 +58,7 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager> {
 	/// </summary>
 	public GooglePlayerTemplate player { get; internal set; }
 	public List<string> friendsList { get; private set; }
-	readonly List<string> unlocked = new List<string>();
+	readonly List<string> unlocked = PluginSettings.GetList("GP_ACHIEVEMENTS", "");
 
 	public GooglePlayManager() {
 		friendsList = new List<string>();

@@ -60,6 +60,17 @@ namespace StubServer {
 				seedFile = Path.Combine(Path.GetDirectoryName(typeof(GameServer).Assembly.Location), "seed.json");
 			}
 			seed = JsonNode.Parse(File.ReadAllText(seedFile), null, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip }).AsObject();
+			foreach (JsonNode s in seed["players"] as JsonArray ?? new JsonArray()) {
+				Player p = new Player { pid = (string)s["pid"], nick = (string)s["nick"], fb = (string)s["fb"], google = (string)s["google"], save = Json(s["save"]) };
+				p.fbFriends.UnionWith(s["friends"].AsArray().Select(x => (string)x));
+				foreach (string k in ScoreKeys) {
+					p.scores[k] = (int)s[k];
+				}
+				foreach (KeyValuePair<string, JsonNode> kv in s["stageBest"].AsObject()) {
+					p.stageBest[kv.Key] = (int)kv.Value;
+				}
+				players.Add(p);
+			}
 		}
 
 		/// <summary>
@@ -321,9 +332,6 @@ namespace StubServer {
 			}
 			p.lang = F(f, "lang");
 			p.model = F(f, "model");
-			if (p.token != null) {
-				tokens.Remove(p.token);
-			}
 			p.token = Guid.NewGuid().ToString("N");
 			tokens[p.token] = p;
 			return Json(new JsonObject { ["accessToken"] = p.token, ["pid"] = p.pid });
