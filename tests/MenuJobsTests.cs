@@ -86,6 +86,11 @@ public class MenuJobsTests {
 		o = Play.Run(Play.NewDevice(), "wait 5; press Screens/Login/Main/Facebook; wait 10; press " + M + "Bar/Profile; press " + Profile + "Trophies; press " + M + "Bar/Others; press "
 			+ M + "Bar/Profile", "FB_USER_ID=100000000000002");
 		Assert.Contains("Google Play: achievement unlocked achievement_074", o);
+		// a device player's first Share links Facebook with the token it holds: its friends list on the friends board after a stage
+		string level = M + "Tabs/Level/Panels/";
+		o = Play1("press " + M + "Bar/Profile; press " + Profile + "Share; wait 1; press " + M + "Bar/Level; press " + level + "List/Level; press " + level + "Stages/Stage; press "
+			+ level + "Begin/Start; wait 70; press Quiz(Clone)/Result/Back; wait 2; " + OpenOthers + "Leaders; press " + Leaders + "/Friends; show " + Leaders + "/Board");
+		Assert.Contains(Leaders + "/Board/Body: No.1\u3000Bella", o);
 	}
 
 	[Fact]
