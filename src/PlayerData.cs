@@ -132,7 +132,7 @@ public class PlayerData {
 	public static void levelUp(){
 		instance.level++;
 		// ALSO REFILL Energy
-		instance.energyCurrent = instance.energyMax;
+		refillEnergy();
 	}
 	
 	public static void consumeEnergy(int amount){

@@ -419,8 +419,6 @@ public class ScoreScreen : MonoBehaviour {
 		// then the menu is redrawn and saved with the run's XP and level.
 		if (xpAnimation.MoveNext()) {
 			while (xpAnimation.MoveNext()) {}
-			if (PlayerData.instance.energyCurrent == PlayerData.instance.energyMax)
-				MainMenuController.instance.stopEnergyCountDown();
 			MainMenuController.instance.updateHUD();
 			PlayerData.save();
 		}
