@@ -109,5 +109,9 @@ public class CheckinController : MonoBehaviour
                 TrophyClass.unlock(TrophyEnum.achievement_040);
             }
         }
+        else
+        {
+            canCollect=true;
+        }
     }
 }

@@ -11,7 +11,7 @@ public class ItemBuyButton : MonoBehaviour
     private void OnPress(bool pressed){
         ItemShopPanel.instance.select((ItemType)ItemShopPanel.instance.selected);
         if(!activated){
-            ItemShopPanel.instance.DisabledBuy();
+            if(!pressed) ItemShopPanel.instance.DisabledBuy();
             return;
         }
         if(pressed){

@@ -52,11 +52,10 @@ public class LoginButton : MonoBehaviour {
             LoginInit.OfflineStart();
         }
         else{
-            // If this request cannot start, the loading panel stays up with no fallback, unlike
-            // the social-login buttons.
             if (!PlayerProfile.getPlayerInfo(new ZallaDexProfileCallback(playerInfoFinished)))
             {
                 print("failed to initiate get player info");
+                LoginInit.OfflineStart();
             }
 		}
 	}

@@ -9,6 +9,9 @@ public class MailController : MonoBehaviour
         DungeonCamera.goToWaypoint("mail");
         if(ElbeTix.PlayerProfile.Mail.Length == 0){
             buttonTemplate.SetActive(false);
+            for(int i=1;i<buttons.Length;i=i+1){
+                buttons[i].gameObject.SetActive(false);
+            }
         }
         else{
             MainMenuController.instance.mailAlert.SetActive(false);

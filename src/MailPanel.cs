@@ -76,6 +76,7 @@ public class MailPanel : MonoBehaviour
         PlayerProfile.updateMail(mailID,MailAction.CollectAttachment,OnRewardCollected);
     }
     private void OnRewardCollected(string error,string message){
+        collecting=false;
         if (error == null)
         {
             reward.collect();

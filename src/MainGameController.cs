@@ -215,6 +215,8 @@ public class MainGameController : MonoBehaviour {
 		timeLabel.text = timeLeft.ToString("F1") + 's';
 
 		int spawnCount = questionCount < 10 ? questionCount : 10;
+		for(int i = 1; i < questionList.Length; i++)
+			Destroy(questionList[i].gameObject);
 		questionList = new quizQuestion[spawnCount];		
 
 		questionList[0] = questionTemplate.GetComponent<quizQuestion>();
@@ -240,6 +242,7 @@ public class MainGameController : MonoBehaviour {
 
 		currentQuestionIndexActual = currentQuestionIndex = 0;
 
+		score = 0;
 		updateScore();
 		comboCount = maxCombo = 0;
 

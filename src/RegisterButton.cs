@@ -61,10 +61,10 @@ public class RegisterButton : MonoBehaviour {
         }
         else
         {
-            // If this request cannot start, nothing falls back and the loading panel stays up.
             if (!PlayerProfile.getPlayerInfo(new ZallaDexProfileCallback(playerInfoFinished)))
             {
                 print("failed to initiate get player info");
+                LoginInit.OfflineStart();
             }
 		}
 	}

@@ -972,7 +972,7 @@ public class quizQuestion : MonoBehaviour {
 		}
 		
 		correctEquation = mathlib.power(firstNum, firstPow) * mathlib.power(secondNum, secondPow) == sum;
-		questionLabel.text = firstNum.ToString() + " [sup]" + firstPow.ToString() + "[/sup] × " + secondNum.ToString() + (singlePower ? " = " : " [sup]" + secondPow.ToString() + "[/sup] = ") + sum.ToString ();
+		questionLabel.text = firstNum.ToString() + " [sup]" + firstPow.ToString() + "[/sup] × " + mathlib.bracketNegative(secondNum) + (singlePower ? " = " : " [sup]" + secondPow.ToString() + "[/sup] = ") + sum.ToString ();
 	}
 
 	void PowerDiv(int digit, int errMultiple = 2, bool neg = false, int powerMin = 1, int powerMax = 4) {
@@ -1005,7 +1005,7 @@ public class quizQuestion : MonoBehaviour {
 		correctEquation = mathlib.power(firstNum, firstPow) * secondNum == sum;
 		// Either factor can appear as the divisor, and the equation holds either way.
 		if(Random.value > 0.5f) {
-			questionLabel.text = sum.ToString () + " ÷ " + firstNum.ToString () + " [sup]" + firstPow.ToString() + "[/sup] = " + secondNum.ToString();
+			questionLabel.text = sum.ToString () + " ÷ " + mathlib.bracketNegative(firstNum) + " [sup]" + firstPow.ToString() + "[/sup] = " + secondNum.ToString();
 		} else {
 			questionLabel.text = sum.ToString () + " ÷ " + secondNum.ToString() + " = " + firstNum.ToString () + " [sup]" + firstPow.ToString() + "[/sup]";
 		}

@@ -109,7 +109,7 @@ public class RulesTests : IDisposable {
 	/// <summary>
 	/// Exact evaluation of a question label: + - × ÷ * /, brackets, decimals, unary minus, a and b,
 	/// "3a" (a coefficient binds to its variable), "x [sup]n[/sup]" (the power binds to the number,
-	/// variable, bracket or negative number before it: the game writes -3² for (-3)²).
+	/// variable, bracket or side-opening negative number before it: the game writes -3² for (-3)² there).
 	/// </summary>
 	class Equation {
 		readonly string s;
@@ -179,9 +179,11 @@ public class RulesTests : IDisposable {
 			return !Signed() && Eat("-") ? new Frac(0, 1) - Factor() : Primary();
 		}
 
-		/// <summary>A negative number as the game writes it, "-3": a power after it takes the whole number.</summary>
+		/// <summary>A negative number as the game writes it first on a side, "-3": a power after it takes the whole number; after an operator it is a minus.</summary>
 		bool Signed() {
-			return p + 1 < s.Length && s[p] == '-' && char.IsDigit(s[p + 1]);
+			int q = p - 1;
+			while (q >= 0 && s[q] == ' ') q--;
+			return (q < 0 || "=<>".IndexOf(s[q]) >= 0) && p + 1 < s.Length && s[p] == '-' && char.IsDigit(s[p + 1]);
 		}
 
 		Frac Primary() {
@@ -533,6 +535,9 @@ public class RulesTests : IDisposable {
 		Assert.Null(Wait(cb => PlayerProfile.updateMail(other.mid, MailAction.Delete, cb)).error);
 		Assert.Equal(2, PlayerProfile.Mail.Length);
 		Assert.DoesNotContain(PlayerProfile.Mail, m => m.mid == other.mid);
+		// a mail no longer cached: nothing more goes locally, and the server is still asked
+		Assert.Equal("no such mail", Wait(cb => PlayerProfile.updateMail(other.mid, MailAction.Delete, cb)).error);
+		Assert.Equal(2, PlayerProfile.Mail.Length);
 
 		// what was done locally is what the server holds
 		string local = MailState();

@@ -103,21 +103,21 @@ namespace ElbeTix
 
         public static Ranking[] readLeaderboard(string key)
         {
-            if (leaderboardCacheIndex == null)
+            if (leaderboardCacheIndex == null || leaderboardCacheIndex[key]["leaderboard"] == null)
             {
                 return null;
             }
             else
             {
-                // Valid only after a retreiveLeaderboard for this key has succeeded. The index
-                // holds the position of the latest board in leaderboardCache.
+                // The index holds the position of the latest board in leaderboardCache; a key
+                // whose board was never fetched has none.
                 return leaderboardCache[leaderboardCacheIndex[key]["leaderboard"].AsInt];
             }
         }
 
         public static Ranking[] readLeaderboardTop(string key)
         {
-            if (leaderboardCacheIndex == null)
+            if (leaderboardCacheIndex == null || leaderboardCacheIndex[key]["leaderboardTop"] == null)
             {
                 return null;
             }
@@ -129,7 +129,7 @@ namespace ElbeTix
 
         public static Ranking[] readLeaderboardFriends(string key)
         {
-            if (leaderboardCacheIndex == null)
+            if (leaderboardCacheIndex == null || leaderboardCacheIndex[key]["leaderboardFriends"] == null)
             {
                 return null;
             }
@@ -1032,9 +1032,7 @@ namespace ElbeTix
             if (action == MailAction.Delete)
             {
                 int count = 0;
-                // Delete assumes exactly one cached mail has this id. The new array is one shorter
-                // than the old one.
-                Mail[] newCache = new Mail[mailCache.Length - 1];
+                Mail[] newCache = new Mail[mailCache.Length];
                 for (int cnt = 0; cnt < mailCache.Length; cnt++)
                 {
                     if (mailCache[cnt].mid != MailID)
@@ -1043,6 +1041,7 @@ namespace ElbeTix
                         count++;
                     }
                 }
+                System.Array.Resize(ref newCache, count);
                 mailCache = newCache;
             }
             
