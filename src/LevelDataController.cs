@@ -124,11 +124,11 @@ public class LevelDataController{
 		foreach(ExtraLevel el in PlayerProfile.ExtraLevel)
 		{
 			// Taken levels leave the name list with their time limit, before the timers are built.
-			int taken = extralvlListTmp.IndexOf(_instance.extralvlJSON[el.levelID]["levelName"]);
-			if(el.taken == 1 && taken >= 0)
+			int nameIndex = extralvlListTmp.IndexOf(_instance.extralvlJSON[el.levelID]["levelName"]);
+			if(el.taken == 1 && nameIndex >= 0)
 			{
-				extralvlListTmp.RemoveAt(taken);
-				extralvlTimeLimitTmp.RemoveAt(taken);
+				extralvlListTmp.RemoveAt(nameIndex);
+				extralvlTimeLimitTmp.RemoveAt(nameIndex);
 			}
 		}
 

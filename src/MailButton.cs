@@ -8,10 +8,10 @@ public class MailButton : MonoBehaviour
     private int mailIndex;
     private bool ispressing;
 
-    public void setup(string subject, bool read,int mid){
+    public void setup(string subject, bool read,int index){
         subjectLabel.text=subject;
         readLabel.text=TextLocalization.Language.text(read?"read" : "unread");
-        mailIndex=mid;
+        mailIndex=index;
         gameObject.SetActive(true);
     }
     void OnDrag(){

@@ -589,24 +589,24 @@ public class quizQuestion : MonoBehaviour {
 			digit = 1;
 		}
 		int firstNum = Random.Range(1, digit+1);
-		int rangeHalfMin = 0;
+		int decimalNum = 0;
 		int index;
 		if(underOne) {
 			index = Random.Range(0, UnderOne.Length);
-			rangeHalfMin = UnderOne[index];
+			decimalNum = UnderOne[index];
 			// Scales firstNum so that firstNum times the table value is a multiple of 1000. The
 			// paired multiplier is what makes the product whole. Example: 375 with multiplier 8,
 			// and firstNum 3, gives lcm(3,8)=24, and 24 × 375 = 9000, which displays as 9.
 			firstNum = determineLCM(firstNum, UnderOneMult[index]);
 		} else {
 			index = Random.Range(0, OverOne.Length);
-			rangeHalfMin = OverOne[index];
+			decimalNum = OverOne[index];
 			firstNum = determineLCM(firstNum, OverOneMult[index]);
 		}
-		// sum and rangeHalfMin are stored multiplied by 1000. A correct product is therefore
+		// sum and decimalNum are stored multiplied by 1000. A correct product is therefore
 		// always a multiple of 1000, and the displayed sum / 1000 is exact. Because errMultiple is
 		// 1000 at every call site, a wrong answer also stays a multiple of 1000.
-		int sum = firstNum * rangeHalfMin + (correctEquation ? 0 : ((Random.value>0.5f ? -errMultiple : errMultiple) * Random.Range(1, error+1)));
+		int sum = firstNum * decimalNum + (correctEquation ? 0 : ((Random.value>0.5f ? -errMultiple : errMultiple) * Random.Range(1, error+1)));
 		// Flips a negative product positive before any sign is applied. The sign is only
 		// introduced in the neg block below.
 		if(sum < 0) {
@@ -619,13 +619,13 @@ public class quizQuestion : MonoBehaviour {
 		}
 		if(neg) {
 			firstNum *= Random.value > 0.5f ? -1 : 1;
-			rangeHalfMin *= Random.value > 0.5f ? -1 : 1;
-			sum *= Random.value > 0.3f ? ((firstNum * rangeHalfMin) > 0 ? 1 : -1) : ((firstNum * rangeHalfMin) > 0 ? -1 : 1);
+			decimalNum *= Random.value > 0.5f ? -1 : 1;
+			sum *= Random.value > 0.3f ? ((firstNum * decimalNum) > 0 ? 1 : -1) : ((firstNum * decimalNum) > 0 ? -1 : 1);
 		}
 		// Both the comparison and the label use values stored multiplied by 1000, so the check
 		// matches the number the player sees.
-		correctEquation = firstNum * rangeHalfMin == sum;
-		questionLabel.text = firstNum.ToString () + " × " + divideByK(rangeHalfMin) + " = " + (sum / 1000).ToString ();
+		correctEquation = firstNum * decimalNum == sum;
+		questionLabel.text = firstNum.ToString () + " × " + divideByK(decimalNum) + " = " + (sum / 1000).ToString ();
 	}
 
 	void AlgebraCompare(int digit, bool neg = false) {
