@@ -20,8 +20,8 @@ static class MenuScene {
 		for(int i = 1; i < menu.Tab.Length; i++)
 			menu.Tab[i].SetActive(false);
 		MailShortCut mail = root.transform.Find("Hud").Find("Mail").GetComponent<MailShortCut>();
-		mail.tab = menu.Tab[3].GetComponent<global::OthersTab>();
-		mail.otherTabs = new GameObject[] {menu.Tab[0], menu.Tab[1], menu.Tab[2], menu.Tab[4]};
+		mail.tab = menu.Tab[(int)MenuTab.others].GetComponent<global::OthersTab>();
+		mail.otherTabs = new GameObject[] {menu.Tab[(int)MenuTab.level], menu.Tab[(int)MenuTab.player], menu.Tab[(int)MenuTab.shop], menu.Tab[(int)MenuTab.setting]};
 		GemConvert(root);
 		return root;
 	}
@@ -104,11 +104,11 @@ static class MenuScene {
 		begin.timeLimitLabel = Stat(b, "Time", "Time limit");
 		begin.energyLabel = L("Energy", b);
 		GameObject items = O("Items", b);
-		begin.itemTime = Items<gameItemButton>(items, 0, 3);
-		begin.itemScore = Items<gameItemButton>(items, 3, 3);
-		begin.itemCoin = Items<gameItemButton>(items, 6, 3);
-		begin.itemXp = Items<gameItemButton>(items, 9, 3);
-		begin.itemCombo = Items<gameItemButton>(items, 12, 3);
+		begin.itemTime = Items<gameItemButton>(items, (int)ItemType.time1, 3);
+		begin.itemScore = Items<gameItemButton>(items, (int)ItemType.score1, 3);
+		begin.itemCoin = Items<gameItemButton>(items, (int)ItemType.coin1, 3);
+		begin.itemXp = Items<gameItemButton>(items, (int)ItemType.xp1, 3);
+		begin.itemCombo = Items<gameItemButton>(items, (int)ItemType.combo1, 3);
 		begin.myCam = cam;
 		begin.textPlaceholder = O("ItemText", b).transform;
 		begin.button = Btn<BeginQuizButton>("Start", b, "btn_start");

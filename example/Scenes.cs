@@ -98,10 +98,10 @@ static class Scenes {
 		Camera uiCam = Build.Add<Camera>("Camera", root);
 		sc.scene = new GameObject[4];
 		sc.scenePrefab = new GameObject[4];
-		sc.scene[1] = Login(root, uiCam);
-		sc.scenePrefab[2] = MenuScene.Build(root);
-		sc.scenePrefab[3] = QuizScene.Build(root);
-		sc.CurrentScene = 1;
+		sc.scene[(int)Scene.Login] = Login(root, uiCam);
+		sc.scenePrefab[(int)Scene.Menu] = MenuScene.Build(root);
+		sc.scenePrefab[(int)Scene.Quiz] = QuizScene.Build(root);
+		sc.CurrentScene = (int)Scene.Login;
 		root.SetActive(true);
 	}
 

@@ -144,7 +144,7 @@ public class BeginLevelPanel : MonoBehaviour {
 
 		// Picking the already chosen item toggles it off to ItemType.none. The range tests rely on
 		// the category ordering of ItemType values.
-		if (item<=(ItemType)2) {
+		if (item<=ItemType.time3) {
 			if (PlayerData.instance.chosenItems[0] == item) {
 				item = ItemType.none;
 			}
@@ -155,7 +155,7 @@ public class BeginLevelPanel : MonoBehaviour {
 				itemTime[i].countLabel.text = "x"+((i==(int)item) ? (int)PlayerData.instance.itemCount[i]-1 : (int)PlayerData.instance.itemCount[i]).ToString();
 			}
 		}
-		else if (item<=(ItemType)5) {
+		else if (item<=ItemType.score3) {
 			if (PlayerData.instance.chosenItems[1] == item) {
 				item = ItemType.none;
 			}
@@ -166,7 +166,7 @@ public class BeginLevelPanel : MonoBehaviour {
 				itemScore[i].countLabel.text = "x"+((i==(int)item-3) ? (int)PlayerData.instance.itemCount[i+3]-1 : (int)PlayerData.instance.itemCount[i+3]).ToString();
 			}
 		}
-		else if (item<=(ItemType)8) {
+		else if (item<=ItemType.coin3) {
 			if (PlayerData.instance.chosenItems[2] == item) {
 				item = ItemType.none;
 			}
@@ -177,7 +177,7 @@ public class BeginLevelPanel : MonoBehaviour {
 				itemCoin[i].countLabel.text = "x"+((i==(int)item-6) ? (int)PlayerData.instance.itemCount[i+6]-1 : (int)PlayerData.instance.itemCount[i+6]).ToString();
 			}
 		}
-		else if (item<=(ItemType)11) {
+		else if (item<=ItemType.xp3) {
 			if (PlayerData.instance.chosenItems[3] == item) {
 				item = ItemType.none;
 			}
@@ -188,7 +188,7 @@ public class BeginLevelPanel : MonoBehaviour {
 				itemXp[i].countLabel.text = "x"+((i==(int)item-9) ? (int)PlayerData.instance.itemCount[i+9]-1 : (int)PlayerData.instance.itemCount[i+9]).ToString();
 			}
 		}
-		else if (item<=(ItemType)14) {
+		else if (item<=ItemType.combo3) {
 			if (PlayerData.instance.chosenItems[4] == item) {
 				item = ItemType.none;
 			}

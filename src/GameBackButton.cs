@@ -39,7 +39,7 @@ public class GameBackButton : MonoBehaviour {
                 PlayerData.instance.chosenItems[x] = ItemType.none;
             MasterAudio.ChangePlaylistByName("menuTheme", true);
             MainMenuController.GoToQuizPanel = true;
-            SceneController.ChangeScene(2, true);
+            SceneController.ChangeScene((int)Scene.Menu, true);
         }
     }
 

@@ -43,31 +43,31 @@ public class ItemShopPanel : MonoBehaviour
         button.setActive(PlayerData.canAfford(price) && (item == ItemType.energyFull ? PlayerData.instance.energyCurrent < PlayerData.instance.energyMax : PlayerData.instance.itemCount[(int)item]<9));
     }
     public void buy(){
-        if(selected == 15){
+        if(selected == (int)ItemType.energyFull){
             PlayerData.refillEnergy(-1);
         }
         else{
             PlayerData.instance.itemCount[selected]=PlayerData.instance.itemCount[selected]+1;
             refreshItemCount();
-            int acount = 0;
+            int allOne = 0;
 
-            int bcount = 0;
+            int allTen = 0;
             for (int i = 0; i < 15; i = i + 1)
             {
                 if (PlayerData.instance.itemCount[i] > 0)
                 {
-                    acount += 1;
+                    allOne += 1;
                 }
                 if (PlayerData.instance.itemCount[i] > 9)
                 {
-                    bcount += 1;
+                    allTen += 1;
                 }
             }
-            if (acount == 15)
+            if (allOne == 15)
             {
                 TrophyClass.unlock(TrophyEnum.achievement_072);
             }
-            if (bcount == 15)
+            if (allTen == 15)
             {
                 TrophyClass.unlock(TrophyEnum.achievement_073);
             }
@@ -81,7 +81,7 @@ public class ItemShopPanel : MonoBehaviour
         PlayerData.save();
     }
     public void DisabledBuy(){
-        if (selected == 15)
+        if (selected == (int)ItemType.energyFull)
         {
             return;
         }

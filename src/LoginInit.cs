@@ -163,7 +163,7 @@ public class LoginInit : MonoBehaviour {
 		if(qlog != null){
 			ElbeTix.PlayerProfile.sendLog("quizlog", qlog, OnQuizLogSent);
 		}
-		SceneController.ChangeScene(2, true);
+		SceneController.ChangeScene((int)Scene.Menu, true);
 	}
 	
 	void LoadLanguage () {
@@ -243,7 +243,7 @@ public class LoginInit : MonoBehaviour {
 
     public void LoadLevel() {
         saveLog();
-        SceneController.ChangeScene(2, true);
+        SceneController.ChangeScene((int)Scene.Menu, true);
     }
 
     void saveLog() {

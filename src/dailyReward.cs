@@ -7,19 +7,19 @@ public static class dailyReward {
 	public static ClientReward atDay(int i){
 		switch(i){
 		case 1:
-			return new ClientReward(RewardType.currency, 0, 500);
+			return new ClientReward(RewardType.currency, (int)InGameCurrency.coin, 500);
 		case 2:
-			return new ClientReward(RewardType.currency, 0, 1000);
+			return new ClientReward(RewardType.currency, (int)InGameCurrency.coin, 1000);
 		case 3:
-			return new ClientReward(RewardType.item, 0, 1);
+			return new ClientReward(RewardType.item, (int)ItemType.time1, 1);
 		case 4:
-			return new ClientReward(RewardType.item, 3, 1);
+			return new ClientReward(RewardType.item, (int)ItemType.score1, 1);
 		case 5:
-			return new ClientReward(RewardType.item, 6, 1);
+			return new ClientReward(RewardType.item, (int)ItemType.coin1, 1);
 		case 6:
-			return new ClientReward(RewardType.item, 9, 1);
+			return new ClientReward(RewardType.item, (int)ItemType.xp1, 1);
 		case 7:
-			return new ClientReward(RewardType.item, 12, 1);
+			return new ClientReward(RewardType.item, (int)ItemType.combo1, 1);
 		default:
 			return new ClientReward(RewardType.currency, 0,0);
 		}
@@ -44,16 +44,16 @@ public struct ClientReward {
 		}else if(type == RewardType.item){
 			PlayerData.instance.itemCount[rewardEnum] +=amount;
 
-			int counter =0;
-			int counter2 =0;
+			int allOne =0;
+			int allTen =0;
 			
 			// Achievement 072 needs all 15 item slots above zero, and 073 needs all 15 above nine.
 			for(int i=0;i<15;i++){
-				if(PlayerData.instance.itemCount[i]>0)counter += 1;
-				if(PlayerData.instance.itemCount[i]>9)counter2 += 1;
+				if(PlayerData.instance.itemCount[i]>0)allOne += 1;
+				if(PlayerData.instance.itemCount[i]>9)allTen += 1;
 				}
-			if (counter==15) TrophyClass.unlock(TrophyEnum.achievement_072);
-			if (counter2==15) TrophyClass.unlock(TrophyEnum.achievement_073);
+			if (allOne==15) TrophyClass.unlock(TrophyEnum.achievement_072);
+			if (allTen==15) TrophyClass.unlock(TrophyEnum.achievement_073);
 		}
 		// Saves after either branch.
 		PlayerData.save();
