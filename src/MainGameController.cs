@@ -541,7 +541,7 @@ public class MainGameController : MonoBehaviour {
 		timeUsed = (float)timeUsedLog;
 		timeUsedLog.release();
 
-		float totalScore = (float)score;
+		float totalScore = score;
 		totalScore *= Mathf.Lerp(1, 2, timeLeft / quizData.scoringTime);
 
 		if (oCount == questionCount)
@@ -580,7 +580,7 @@ public class MainGameController : MonoBehaviour {
 		}
 
 
-		float xp = (float)quizData.xp;
+		float xp = quizData.xp;
 		switch (PlayerData.instance.chosenItems[3])
 		{
 		case ItemType.xp1:

@@ -137,9 +137,9 @@ public class ScoreScreen : MonoBehaviour {
 		// This must run before the callback's saveLog, because saveLog appends to the static sb
 		// that this creates.
 		prepareLog();
-		PlayerData.instance.coin = (GameSecurity.safeInt)((int)PlayerData.instance.coin + _coin);
-		PlayerData.instance.hiScore = (GameSecurity.safeInt)Math.Max((int)PlayerData.instance.hiScore,_score);
-		PlayerData.instance.hiCombo = (GameSecurity.safeInt)Math.Max((int)PlayerData.instance.hiCombo,_combo);
+		PlayerData.instance.coin = (int)PlayerData.instance.coin + _coin;
+		PlayerData.instance.hiScore = Math.Max((int)PlayerData.instance.hiScore,_score);
+		PlayerData.instance.hiCombo = Math.Max((int)PlayerData.instance.hiCombo,_combo);
 		PlayerData.instance.quizPlayed++;
 		if (win > 0) {
 			PlayerData.instance.quizWon++;
@@ -496,7 +496,7 @@ public class ScoreScreen : MonoBehaviour {
 	/// unearned stars, so the timing stays constant.
 	/// </summary>
 	IEnumerator showStars(int star) {
-		float delay = 0.33333334f;
+		float delay = 1f / 3f;
 		for (int i=0; i<3; i++) {
 			yield return new WaitForSeconds(delay);
 			if (star>i) {
@@ -543,7 +543,7 @@ public class ScoreScreen : MonoBehaviour {
 		}
 		
 		// The XP total is added when the animation ends; OnDisable ends it at once if the result is left first.
-		PlayerData.instance.xp = (GameSecurity.safeInt)((int)PlayerData.instance.xp + _xp);
+		PlayerData.instance.xp = (int)PlayerData.instance.xp + _xp;
 	}
 
     private void prepareLog()
