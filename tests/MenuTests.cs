@@ -5,13 +5,13 @@ using System.Text.Json;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>Jobs 16-23 and 25: the menu's others, profile and settings tabs, cloud save and the rating prompt, played through the start.</summary>
-public class MenuJobsTests {
-	const string M = "Menu(Clone)/", Others = M + "Tabs/Others/", Profile = M + "Tabs/Profile/", Settings = M + "Tabs/Settings";
+/// <summary>The menu's others, profile and settings tabs, cloud save and the rating prompt, played through the start.</summary>
+public class MenuTests {
+	const string M = "Menu(Clone)/", Others = M + "Tabs/Others/", ProfileTab = M + "Tabs/Profile/", SettingsTab = M + "Tabs/Settings";
 	const string OpenOthers = "press " + M + "Bar/Others; press " + Others + "Home/";
 	const string Leaders = Others + "Leaders", Bugs = Others + "Bugs";
 
-	static string Play1(string commands, string device = null) {
+	static string PlayRegistered(string commands, string device = null) {
 		string o = Play.Run(device ?? Play.NewDevice(), Play.Register + "; " + commands);
 		Assert.DoesNotContain("error:", o);
 		return o;
@@ -24,9 +24,9 @@ public class MenuJobsTests {
 	}
 
 	[Fact]
-	public void Job16Checkin() {
+	public void Checkin() {
 		string c = Others + "Checkin";
-		string o = Play1(OpenOthers + "Checkin; show " + c + "; call " + c + " collect; wait 1; show " + c + "; show " + M + "Hud/Coins; call " + c + " collect; wait 1; show " + M + "Hud/Coins");
+		string o = PlayRegistered(OpenOthers + "Checkin; show " + c + "; call " + c + " collect; wait 1; show " + c + "; show " + M + "Hud/Coins; call " + c + " collect; wait 1; show " + M + "Hud/Coins");
 		Assert.Contains(c + "/Reward: Day 1 reward\nCoins 500", o);
 		Assert.Contains(c + "/Collect/Label: Collect\n", o);
 		Assert.Contains(c + "/Collect/Label: Collected", o);
@@ -35,9 +35,9 @@ public class MenuJobsTests {
 	}
 
 	[Fact]
-	public void Job17Mail() {
+	public void Mail() {
 		string box = Others + "MailBox/", mail = Others + "Mail";
-		string o = Play1("show " + M + "Hud/Mail; press " + M + "Hud/Mail; wait 1; show " + Others + "MailBox; show " + M + "Hud/Mail; press " + box + "Row(Clone)#2; wait 1; show "
+		string o = PlayRegistered("show " + M + "Hud/Mail; press " + M + "Hud/Mail; wait 1; show " + Others + "MailBox; show " + M + "Hud/Mail; press " + box + "Row(Clone)#2; wait 1; show "
 			+ mail + "; call " + mail + " collectReward; wait 1; show " + mail + "/Attachment; show " + M + "Hud/Gems; call " + mail + " deleteMail; wait 1; show " + Others + "MailBox");
 		Assert.Contains(M + "Hud/Mail/Alert [img_alert]", Out(o, "show " + M + "Hud/Mail"));
 		Assert.DoesNotContain("Alert", Out(o, "show " + M + "Hud/Mail", true));
@@ -54,8 +54,8 @@ public class MenuJobsTests {
 	}
 
 	[Fact]
-	public void Job18Leaderboards() {
-		string o = Play1(OpenOthers + "Leaders; show " + Leaders + "; press " + Leaders + "/Top; show " + Leaders + "/Board; press " + Leaders
+	public void Leaderboards() {
+		string o = PlayRegistered(OpenOthers + "Leaders; show " + Leaders + "; press " + Leaders + "/Top; show " + Leaders + "/Board; press " + Leaders
 			+ "/Coin; show " + Leaders + "/Title; press " + Leaders + "/Friends; press " + Leaders + "/Trophy; show " + Leaders);
 		Assert.Contains(Leaders + "/Title: Level Leaderboard", o);
 		Assert.Contains(Leaders + "/MyRank/Value: No.6", o);
@@ -67,15 +67,15 @@ public class MenuJobsTests {
 	}
 
 	[Fact]
-	public void Job19Profile() {
+	public void Profile() {
 		string device = Play.NewDevice();
-		string o = Play1("press " + M + "Bar/Profile; wait 1; show " + M + "Tabs/Profile; press " + Profile + "Share; press " + Profile + "Share; press "
-			+ Profile + "GoogleShare; press " + Profile + "Invite; wait 1; show " + M + "Hud/Coins", device);
+		string o = PlayRegistered("press " + M + "Bar/Profile; wait 1; show " + M + "Tabs/Profile; press " + ProfileTab + "Share; press " + ProfileTab + "Share; press "
+			+ ProfileTab + "GoogleShare; press " + ProfileTab + "Invite; wait 1; show " + M + "Hud/Coins", device);
 		string stats = "Play time:0.00 hours, Best score:0, Best combo:0, Rank:6";
-		Assert.Contains(Profile + "PlayTime/Value: 0.00 hours", o);
-		Assert.Contains(Profile + "HiScore/Value: 0", o);
-		Assert.Contains(Profile + "HiCombo/Value: 0", o);
-		Assert.Contains(Profile + "Rank/Value: 6", o);
+		Assert.Contains(ProfileTab + "PlayTime/Value: 0.00 hours", o);
+		Assert.Contains(ProfileTab + "HiScore/Value: 0", o);
+		Assert.Contains(ProfileTab + "HiCombo/Value: 0", o);
+		Assert.Contains(ProfileTab + "Rank/Value: 6", o);
 		Assert.Contains("Facebook: logged in as 100000000000001", o);
 		Assert.True(File.Exists(Path.Combine(device, "100000000000001.png")), "the Facebook login loads and keeps the profile picture");
 		Assert.Matches("Facebook: post: .*" + Regex.Escape(stats), o);
@@ -83,20 +83,20 @@ public class MenuJobsTests {
 		Assert.Contains(stats + " [image]", o);
 		Assert.Contains("Facebook: app request", o);
 		Assert.Contains(M + "Hud/Coins: 5000", o);
-		o = Play.Run(Play.NewDevice(), "wait 5; press Screens/Login/Main/Facebook; wait 10; press " + M + "Bar/Profile; press " + Profile + "Trophies; press " + M + "Bar/Others; press "
+		o = Play.Run(Play.NewDevice(), "wait 5; press Screens/Login/Main/Facebook; wait 10; press " + M + "Bar/Profile; press " + ProfileTab + "Trophies; press " + M + "Bar/Others; press "
 			+ M + "Bar/Profile", "FB_USER_ID=100000000000002");
 		Assert.Contains("Google Play: achievement unlocked achievement_074", o);
 		// a device player's first Share links Facebook with the token it holds: its friends list on the friends board after a stage
 		string level = M + "Tabs/Level/Panels/";
-		o = Play1("press " + M + "Bar/Profile; press " + Profile + "Share; wait 1; press " + M + "Bar/Level; press " + level + "List/Level; press " + level + "Stages/Stage; press "
+		o = PlayRegistered("press " + M + "Bar/Profile; press " + ProfileTab + "Share; wait 1; press " + M + "Bar/Level; press " + level + "List/Level; press " + level + "Stages/Stage; press "
 			+ level + "Begin/Start; wait 70; press Quiz(Clone)/Result/Back; wait 2; " + OpenOthers + "Leaders; press " + Leaders + "/Friends; show " + Leaders + "/Board");
 		Assert.Contains(Leaders + "/Board/Body: No.1\u3000Bella", o);
 	}
 
 	[Fact]
-	public void Job20Trophies() {
-		string o = Play1("press " + M + "Bar/Profile; press " + Profile + "Trophies; wait 1; press " + Profile + "GoogleShare; wait 6; press " + Profile + "Trophies");
-		string trophies = "press " + Profile + "Trophies";
+	public void Trophies() {
+		string o = PlayRegistered("press " + M + "Bar/Profile; press " + ProfileTab + "Trophies; wait 1; press " + ProfileTab + "GoogleShare; wait 6; press " + ProfileTab + "Trophies");
+		string trophies = "press " + ProfileTab + "Trophies";
 		Assert.Matches("Google Play: connected as Google Player[^>]*Achievements: 0 unlocked", Out(o, trophies));
 		Assert.Contains("Google Play: achievement unlocked achievement_080", o);
 		Assert.DoesNotContain("connected", Out(o, trophies, true));
@@ -104,8 +104,8 @@ public class MenuJobsTests {
 	}
 
 	[Fact]
-	public void Job21BugReport() {
-		string o = Play1(OpenOthers + "Bugs; wait 1; show " + Bugs + "/Log; offline; type " + Bugs + "/Input It froze; call " + Bugs + "/Input OnSubmit; wait 1; online; type " + Bugs
+	public void BugReport() {
+		string o = PlayRegistered(OpenOthers + "Bugs; wait 1; show " + Bugs + "/Log; offline; type " + Bugs + "/Input It froze; call " + Bugs + "/Input OnSubmit; wait 1; online; type " + Bugs
 			+ "/Input The timer froze; call " + Bugs + "/Input OnSubmit; wait 1; show "
 			+ Bugs + "/Log; press " + Bugs + "/Back; press " + Others + "Home/Bugs; wait 1; show " + Bugs + "/Log");
 		string log = "show " + Bugs + "/Log", first = Out(o, log), sent = o.Split("\n> ").Where(p => p.StartsWith(log)).ElementAt(1);
@@ -118,13 +118,13 @@ public class MenuJobsTests {
 	}
 
 	[Fact]
-	public void Job22Settings() {
-		string s = Settings + "/";
-		string o = Play1("press " + M + "Bar/Settings; show " + s + "Sound; call " + s + "Sound set_value 0.3; call " + s + "Music set_value 0.6; call " + Settings
-			+ " applyMusic; press " + s + "Jp; call " + Settings + " applySettings; press " + M + "Bar/Profile; show " + Profile + "PlayTime; press " + M + "Bar/Settings; show " + Settings);
+	public void Settings() {
+		string s = SettingsTab + "/";
+		string o = PlayRegistered("press " + M + "Bar/Settings; show " + s + "Sound; call " + s + "Sound set_value 0.3; call " + s + "Music set_value 0.6; call " + SettingsTab
+			+ " applyMusic; press " + s + "Jp; call " + SettingsTab + " applySettings; press " + M + "Bar/Profile; show " + ProfileTab + "PlayTime; press " + M + "Bar/Settings; show " + SettingsTab);
 		Assert.Contains(s + "Sound (1.00)", o);
-		Assert.Contains(Profile + "PlayTime: プレイ時間", o);
-		Assert.Contains(Profile + "PlayTime/Value: 0.00時間", o);
+		Assert.Contains(ProfileTab + "PlayTime: プレイ時間", o);
+		Assert.Contains(ProfileTab + "PlayTime/Value: 0.00時間", o);
 		Assert.Contains(s + "Sound (0.30)", o);
 		Assert.Contains(s + "Music (0.60)", o);
 	}
@@ -132,11 +132,11 @@ public class MenuJobsTests {
 	// A new player's login finds no cloud copy and the local one stays; uploads follow each save while cloud save is on.
 	// A new device signing in with a seeded player's Facebook id gets that player's copy; at the next start (a fresh server) the newer local copy wins.
 	[Fact]
-	public void Job23CloudSave() {
-		string s = Settings + "/";
-		string o = Play1("show " + M + "Hud/Coins; " + OpenOthers + "Checkin; call " + Others + "Checkin collect; wait 2; press " + M + "Bar/Settings; press " + s
-			+ "CloudOff; call " + Settings + " applySettings; wait 2; " + OpenOthers + "MailBox; press " + Others + "MailBox/Row(Clone)#2; call " + Others
-			+ "Mail collectReward; wait 2; press " + M + "Bar/Settings; press " + s + "CloudOn; call " + Settings + " applySettings; wait 2");
+	public void CloudSave() {
+		string s = SettingsTab + "/";
+		string o = PlayRegistered("show " + M + "Hud/Coins; " + OpenOthers + "Checkin; call " + Others + "Checkin collect; wait 2; press " + M + "Bar/Settings; press " + s
+			+ "CloudOff; call " + SettingsTab + " applySettings; wait 2; " + OpenOthers + "MailBox; press " + Others + "MailBox/Row(Clone)#2; call " + Others
+			+ "Mail collectReward; wait 2; press " + M + "Bar/Settings; press " + s + "CloudOn; call " + SettingsTab + " applySettings; wait 2");
 		Assert.Contains("Server: cloud save of Alice sent (0 chars)", o);
 		Assert.Contains(M + "Hud/Coins: 1000", o);
 		List<string> stored = Regex.Matches(o, "Server: cloud save of Alice stored: (.*)").Select(x => x.Groups[1].Value).ToList();
@@ -154,7 +154,7 @@ public class MenuJobsTests {
 
 	// A device whose first nine stages have a star each; after the next result the prompt shows, once.
 	[Fact]
-	public void Job25RatingPrompt() {
+	public void RatingPrompt() {
 		string device = Play.NewDevice();
 		Dictionary<string, object> save = new Dictionary<string, object> {
 			["playerName"] = "Alice", ["level"] = 1, ["coin"] = 1000, ["energyCurrent"] = 20, ["sound"] = 1, ["music"] = 1, ["lang"] = "en", ["cloudSave"] = 1,

@@ -4,8 +4,8 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>Jobs 7-15: the menu HUD, level select, boost items, the quiz, the result, quick-buy, the item shop, gem conversion and gem purchase.</summary>
-public class PlayJobsTests {
+/// <summary>The menu HUD, level select, boost items, the quiz, the result, quick-buy, the item shop, gem conversion and gem purchase.</summary>
+public class PlayTests {
 	const string Hud = "Menu(Clone)/Hud/", P = "Menu(Clone)/Tabs/Level/Panels/", B = P + "Begin/", Q = "Quiz(Clone)/", Shop = "Menu(Clone)/Tabs/Shop/";
 	/// <summary>From the menu to the begin panel of the first stage.</summary>
 	const string ToBegin = "press " + P + "List/Level; wait 1; press " + P + "Stages/Stage; wait 1";
@@ -64,7 +64,7 @@ public class PlayJobsTests {
 	}
 
 	[Fact]
-	public void Job07MenuHud() {
+	public void MenuHud() {
 		string output = Run(Play.Register + "; show Menu(Clone)/Hud; press Menu(Clone)/Bar/Profile; wait 1; show Menu(Clone)/Tabs; "
 			+ "press Menu(Clone)/Bar/Level; wait 1; show Menu(Clone)/Tabs; " + ToBegin + "; " + PlayL01 + "; press " + Q + "Result/Back; wait 1; "
 			+ "show Menu(Clone)/Hud; wait 3; show Menu(Clone)/Hud", XpBonus("-1"));
@@ -89,7 +89,7 @@ public class PlayJobsTests {
 	}
 
 	[Fact]
-	public void Job08LevelSelect() {
+	public void LevelSelect() {
 		string output = Run(Play.Register + "; show " + P + "List; press Menu(Clone)/Tabs/Level/Side; wait 1; show " + P + "List; wait 2; show " + P
 			+ "List; press Menu(Clone)/Tabs/Level/Main; wait 1; press " + P + "List/Level; wait 1; show " + P + "Stages; press " + P + "Stages/Stage; wait 1; show "
 			+ B.TrimEnd('/') + "; " + PlayL01 + "; wait 3; show " + Q + "Result/Score; press " + Q + "Result/Back; wait 1; show " + P + "List; press " + P
@@ -128,7 +128,7 @@ public class PlayJobsTests {
 	}
 
 	[Fact]
-	public void Job09BoostItems() {
+	public void BoostItems() {
 		string I = B + "Items/";
 		string output = Run(Play.Register + "; press Menu(Clone)/Bar/Others; press Menu(Clone)/Tabs/Others/Home/MailBox; wait 1; "
 			+ "press Menu(Clone)/Tabs/Others/MailBox/Row(Clone); wait 1; show Menu(Clone)/Tabs/Others/Mail/Body; call Menu(Clone)/Tabs/Others/Mail collectReward; "
@@ -156,7 +156,7 @@ public class PlayJobsTests {
 	}
 
 	[Fact]
-	public void Job10Quiz() {
+	public void Quiz() {
 		string output = Run(Play.Register + "; " + ToBegin + "; press " + B + "Start; show Quiz(Clone); " + PlayL01 + "; show Quiz(Clone); show; wait 3; "
 			+ "press " + Q + "Result/Back; wait 1; press Menu(Clone)/Tabs/Level/Side; press " + P + "List/Level(Clone); wait 1; press " + P + "Stages/Stage; wait 1; "
 			+ "press " + B + "Start; wait 4.6; " + O + "; show " + Q + "Questions; wait 70; press " + Q + "Result/Back; wait 1; "
@@ -209,7 +209,7 @@ public class PlayJobsTests {
 	}
 
 	[Fact]
-	public void Job11Result() {
+	public void Result() {
 		string device = Play.NewDevice(), R = Q + "Result/";
 		string output = Play.Run(device, "wait 5; press Screens/Login/Main/Google; wait 8; " + ToBegin + "; " + PlayL01 + "; show " + R + "Score; wait 0.3; show; wait 3; show "
 			+ R.TrimEnd('/') + "; press " + R + "Next; press " + R + "Retry; wait 1; show " + B + "Stage; " + TimeOut + "; show " + R.TrimEnd('/') + "; press " + R + "Retry; wait 1; show " + B
@@ -250,7 +250,7 @@ public class PlayJobsTests {
 	}
 
 	[Fact]
-	public void Job12QuickBuy() {
+	public void QuickBuy() {
 		// ten plays of 2 energy each, with no XP (so no level-up refills energy)
 		string play = "; " + PlayL01 + "; press " + Q + "Result/Retry; wait 1";
 		string output = Run(Play.Register + "; " + ToBegin + string.Concat(Enumerable.Repeat(play, 10)) + "; show " + Hud + "Energy; show " + B
@@ -273,7 +273,7 @@ public class PlayJobsTests {
 	}
 
 	[Fact]
-	public void Job13ItemShop() {
+	public void ItemShop() {
 		string I = Shop + "Items/", buy = "; press " + I + "Buy";
 		string output = Run(Play.Register + "; press Menu(Clone)/Bar/Shop; wait 1; press " + I + "time3; show " + I.TrimEnd('/') + "; press " + I + "time1; show " + I.TrimEnd('/')
 			+ string.Concat(Enumerable.Repeat(buy, 5)) + "; show " + I + "time1; show " + Hud + "Coins" + buy + "; show Menu(Clone)/GemConvert; press Menu(Clone)/GemConvert/Coin; "
@@ -297,7 +297,7 @@ public class PlayJobsTests {
 	}
 
 	[Fact]
-	public void Job14GemConversion() {
+	public void GemConversion() {
 		string output = Run(Play.Register + "; press " + Hud + "AddGems; show Menu(Clone)/GemConvert; press Menu(Clone)/GemConvert/Coin; show Menu(Clone)/Hud; "
 			+ "press Menu(Clone)/GemConvert/Credit" + string.Concat(Enumerable.Repeat("; press Menu(Clone)/GemConvert/Coin", 9)) + "; press Menu(Clone)/GemConvert/Credit; "
 			+ "press Menu(Clone)/GemConvert/Close; show Menu(Clone)");
@@ -314,7 +314,7 @@ public class PlayJobsTests {
 	}
 
 	[Fact]
-	public void Job15GemPurchase() {
+	public void GemPurchase() {
 		string G = Shop + "Gems/";
 		string output = Run(Play.Register + "; press Menu(Clone)/Bar/Shop; press " + Shop + "ShowGems; wait 1; show " + Shop.TrimEnd('/') + "; offline; press " + G + "Gem10; wait 1; online; press "
 			+ G + "Gem10; wait 1; press " + G + "Gem850; wait 1; show " + Hud + "Gems");

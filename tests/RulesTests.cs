@@ -22,7 +22,7 @@ using Big = System.Numerics.BigInteger;
 public class EngineCollection { }
 
 /// <summary>
-/// The rules the jobs rest on, in this process: every test starts from a fresh data folder, fresh game
+/// The rules the screens rest on, in this process: every test starts from a fresh data folder, fresh game
 /// singletons and no live objects; server-backed ones run their own server stand-in.
 /// </summary>
 [Collection("engine")]

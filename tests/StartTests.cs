@@ -2,10 +2,10 @@ using System;
 using System.IO;
 using Xunit;
 
-/// <summary>Jobs 1-6, 24, 26 and 27: the start, the logins, offline play, the back key, the logs and the screen pieces.</summary>
-public class StartJobsTests {
+/// <summary>The start, the logins, offline play, the back key, the logs and the screen pieces.</summary>
+public class StartTests {
 	const string Hud = "Menu(Clone)/Hud/";
-	const string LoginAgain = "wait 5; show Screens/Login; press Screens/Login/Main/Start; wait 8; show " + Hud + "Name";
+	const string StartAgain = "wait 5; show Screens/Login; press Screens/Login/Main/Start; wait 8; show " + Hud + "Name";
 	const string OfflineRegister = "wait 5; type Screens/Login/Register/Name Bob; press Screens/Login/Register/OK; wait 1";
 	const string FirstStage = "press Menu(Clone)/Tabs/Level/Panels/List/Level; wait 1; press Menu(Clone)/Tabs/Level/Panels/Stages/Stage; wait 1; "
 		+ "press Menu(Clone)/Tabs/Level/Panels/Begin/Start; wait 70";
@@ -15,7 +15,7 @@ public class StartJobsTests {
 	}
 
 	[Fact]
-	public void Job01Start() {
+	public void Start() {
 		string output = Play.Run(Play.NewDevice(), "show; wait 5; show Screens/Login; press Screens/Login/Main/Start; show Screens/Login", "--lang", "Japanese");
 		Assert.Contains("Splash/Background [splash]", output);
 		Assert.Contains("Ad: init", output);
@@ -26,7 +26,7 @@ public class StartJobsTests {
 	}
 
 	[Fact]
-	public void Job02Register() {
+	public void Register() {
 		string device = Play.NewDevice();
 		string output = Play.Run(device, Play.Register + "; show " + Hud + "Name; show " + Hud + "Mail; press Menu(Clone)/Tabs/Level/Side; "
 			+ "show Menu(Clone)/Tabs/Level/Panels/List; press " + Hud + "Mail; wait 2; show Menu(Clone)/Tabs/Others/MailBox");
@@ -38,17 +38,17 @@ public class StartJobsTests {
 	}
 
 	[Fact]
-	public void Job03LoginAgain() {
+	public void LoginAgain() {
 		string device = Play.NewDevice();
 		Play.Run(device, Play.Register);
-		string output = Play.Run(device, LoginAgain);
+		string output = Play.Run(device, StartAgain);
 		Assert.Matches(@"Screens/Login/ID: ID \d{3}\.\d{3}\.\d{3}", output);
 		Assert.DoesNotContain("Screens/Login/Register", output);
 		Assert.Contains(Hud + "Name: Alice", output);
 	}
 
 	[Fact]
-	public void Job04Facebook() {
+	public void Facebook() {
 		string device = Play.NewDevice();
 		string output = Play.Run(device, "wait 5; press Screens/Login/Main/Facebook; wait 10; show " + Hud + "Name; press Menu(Clone)/Bar/Others; press Menu(Clone)/Tabs/Others/Home/Leaders; "
 			+ "press Menu(Clone)/Tabs/Others/Leaders/Friends; show Menu(Clone)/Tabs/Others/Leaders/Board");
@@ -62,7 +62,7 @@ public class StartJobsTests {
 	}
 
 	[Fact]
-	public void Job05Google() {
+	public void Google() {
 		string output = Play.Run(Play.NewDevice(), "wait 5; press Screens/Login/Main/Google; wait 10; show " + Hud + "Name; "
 			+ "press Menu(Clone)/Bar/Profile; press Menu(Clone)/Tabs/Profile/Trophies", "GP_ACHIEVEMENTS=achievement_046");
 		Assert.Contains("Google Play: connected as Google Player (g100000001)", output);
@@ -72,7 +72,7 @@ public class StartJobsTests {
 	}
 
 	[Fact]
-	public void Job06Offline() {
+	public void Offline() {
 		string output = Play.Run(Play.NewDevice(), OfflineRegister + "; show Screens/Login; call Screens/Login/Offline/Retry Go; wait 5; "
 			+ "show Screens/Login/Offline; call Screens/Login LoadLevel; wait 3; show " + Hud + "Name; press Menu(Clone)/Tabs/Level/Side; "
 			+ "show Menu(Clone)/Tabs/Level/Panels/List", "--offline");
@@ -91,14 +91,14 @@ public class StartJobsTests {
 	}
 
 	[Fact]
-	public void Job06RetryOnline() {
-		string output = Play.Run(Play.NewDevice(), OfflineRegister + "; online; call Screens/Login/Offline/Retry Go; " + LoginAgain, "--offline");
+	public void RetryOnline() {
+		string output = Play.Run(Play.NewDevice(), OfflineRegister + "; online; call Screens/Login/Offline/Retry Go; " + StartAgain, "--offline");
 		Assert.Contains("Screens/Login/Main/Start [button]", output);
 		Assert.Contains(Hud + "Name: Bob", output);
 	}
 
 	[Fact]
-	public void Job24BackKey() {
+	public void BackKey() {
 		string output = Play.Run(Play.NewDevice(), Play.Register + "; key escape; key escape; dialog no; show " + Hud + "Name; key escape; dialog yes");
 		string after = output.Substring(output.IndexOf("> dialog no"));
 		Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(output, "Dialog: Quit \\| Do you want to quit the game\\? \\[Yes/No\\]").Count);
@@ -108,23 +108,23 @@ public class StartJobsTests {
 	}
 
 	[Fact]
-	public void Job26Logs() {
+	public void Logs() {
 		string device = Play.NewDevice(), today = DateTime.Now.ToString("MM-dd-yyyy");
 		Play.Run(device, OfflineRegister + "; call Screens/Login LoadLevel; wait 3", "--offline");
 		string prefs = Prefs(device);
 		Assert.Contains("\"plog\"", prefs);
 		Assert.DoesNotContain(today, prefs);
-		Play.Run(device, LoginAgain + "; " + FirstStage);
+		Play.Run(device, StartAgain + "; " + FirstStage);
 		prefs = Prefs(device);
 		Assert.DoesNotContain("\"plog\"", prefs);
 		Assert.Contains("\"qlog\"", prefs);
 		Assert.DoesNotContain(today, prefs);
-		Assert.Contains(Hud + "Name: Bob", Play.Run(device, LoginAgain));
+		Assert.Contains(Hud + "Name: Bob", Play.Run(device, StartAgain));
 		Assert.DoesNotContain("\"qlog\"", Prefs(device));
 	}
 
 	[Fact]
-	public void Job27ScreenPieces() {
+	public void ScreenPieces() {
 		const string others = "Menu(Clone)/Tabs/Others/";
 		string output = Play.Run(Play.NewDevice(), "show Splash; wait 0.6; show Splash; " + Play.Register + "; press Menu(Clone)/Bar/Others; "
 			+ "press " + others + "Home/Credits; wait 1; show " + others + "Credits; wait 0.3; show " + others + "Credits/Flame; "
@@ -142,7 +142,7 @@ public class StartJobsTests {
 	}
 
 	[Fact]
-	public void Job27CameraTour() {
+	public void CameraTour() {
 		string output = Play.Run(Play.NewDevice(), "wait 40", "--scene", "2");
 		Assert.Contains("Animation.Play: open-slowly (Gate)", output);
 		Assert.Matches(@"Agent at wp1\n[\s\S]*Agent at wp4\n[\s\S]*Agent at wp8\n[\s\S]*Agent at levelSelect\n[\s\S]*Agent at shop", output);
